@@ -1,0 +1,13 @@
+namespace DentedPixel
+{
+    /// <summary>
+    /// Has no members; constructing it has no other effect.
+    /// </summary>
+    public class LeanDummy
+    {
+        public LeanDummy()
+        {
+            return;
+        }
+    }
+}
