@@ -1037,7 +1037,7 @@ public class BoardGame : Singleton<BoardGame> {
             return;
         }
 
-        if (editorMode && StaticInstance<InGameEditor>.Instance.currentInteraction != InGameEditorInteractionMode.None) {
+        if (editorMode && StaticInstance<InGameEditor>.Instance.currentInteraction != EditInteraction.None) {
             StaticInstance<InGameEditor>.Instance.ClickTileAt(x, y);
             return;
         }

@@ -23,13 +23,13 @@ public class Faery : BaseUnitMulti
     public override string GetActionText(int num)
     {
         // During roster setup no round-based pick is shown, only a generic description.
-        if (StaticInstance<BoardGame>.Instance.currentPhase == BoardGame.Phase.Roster)
+        if (StaticInstance<BoardGame>.Instance.currentPhase == phase.Roster)
             return "A random ability each turn";
         return base.GetActionText(PickAbility());
     }
     public override string GetActionDisplayName(int num)
     {
-        if (StaticInstance<BoardGame>.Instance.currentPhase == BoardGame.Phase.Roster)
+        if (StaticInstance<BoardGame>.Instance.currentPhase == phase.Roster)
             return "Magic Wand";
         return base.GetActionDisplayName(PickAbility());
     }

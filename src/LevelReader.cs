@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using UnityEngine.InputSystem;
 using System;
 using EasyButtons;
 using UnityEngine;
@@ -269,7 +268,7 @@ public class LevelReader : Singleton<LevelReader> {
     public List<string> GetAllFilenames() {
         DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath + "/");
         // Only the file names are returned, without the folder.
-        FileInfo[] info = dir.GetFiles("*.JSON");
+        FileInfo[] info = dir.GetFiles("*.JSON", new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive });
         List<string> s = new List<string>();
 
         foreach (FileInfo f in info) {
@@ -280,10 +279,14 @@ public class LevelReader : Singleton<LevelReader> {
         return s;
     }
     public List<string> GetAllLevelAssets() {
-        return new List<string>();
+        List<string> s = new List<string>();
+        foreach (TextAsset level in Resources.LoadAll<TextAsset>("Levels")) {
+            s.Add(level.name);
+        }
+        return s;
     }
 
     public void LoadLevelFromTextAssetPath(string path) {
-        
+        LoadLevelFromFileAsset(Resources.Load<TextAsset>("Levels/" + path));
     }
 }

@@ -5,7 +5,6 @@ using EasyButtons;
 using PixelCrushers.DialogueSystem;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 
 [Serializable]

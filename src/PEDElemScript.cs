@@ -1,5 +1,4 @@
 using EasyButtons;
-using Dranelor;
 using NightfallHD;
 using Shapes;
 using TMPro;

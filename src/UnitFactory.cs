@@ -51,6 +51,30 @@ public static class UnitFactory
         {
             return new Faery(baseUnitSO, faction);
         }
+        if (baseUnitSO.getName() == "Clog")
+        {
+            return new Clog(baseUnitSO, faction);
+        }
+        if (baseUnitSO.getName() == "DataDoctorPro")
+        {
+            return new DataDoctorPro(baseUnitSO, faction);
+        }
+        if (baseUnitSO.getName() == "DesertBug")
+        {
+            return new DesertBug(baseUnitSO, faction);
+        }
+        if (baseUnitSO.getName() == "Guru")
+        {
+            return new Guru(baseUnitSO, faction);
+        }
+        if (baseUnitSO.getName() == "Hack")
+        {
+            return new Hack(baseUnitSO, faction);
+        }
+        if (baseUnitSO.getName() == "Turbo")
+        {
+            return new Turbo(baseUnitSO, faction);
+        }
         // Any remaining template with vampyr ability type becomes a Vampyr, whatever its name.
         // Names matched above win.
         if (baseUnitSO.definition.abilityType == AbilityType.vampyr)

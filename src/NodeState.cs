@@ -1,0 +1,7 @@
+public enum NodeState {
+    Hidden,
+    Locked,
+    Available,
+    Beaten,
+    Dormant
+}

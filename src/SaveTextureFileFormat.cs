@@ -1,0 +1,9 @@
+/// <summary>
+/// The names become file extensions.
+/// </summary>
+public enum SaveTextureFileFormat {
+    EXR,
+    JPG,
+    PNG,
+    TGA
+}

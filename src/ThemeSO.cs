@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "ThemeSO", menuName = "My Game/ThemeSO")]
+public class ThemeSO : ScriptableObject {
+    public Color TextColor1 = Color.white;
+}
