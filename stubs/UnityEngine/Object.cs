@@ -134,15 +134,16 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            Collect(this, includeInactive, list);
+            Collect(this, includeInactive, list, true);
             return list.ToArray();
         }
-        static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+        // Activity counts from the object searched: it is always included, its children while active.
+        static void Collect<T>(GameObject go, bool includeInactive, List<T> list, bool isRoot)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!includeInactive && !isRoot && !go.activeSelf) return;
             list.AddRange(go.GetComponents<T>());
             foreach (var child in go.transform.children.ToList())
-                Collect(child.gameObject, includeInactive, list);
+                Collect(child.gameObject, includeInactive, list, false);
         }
         public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
