@@ -37,3 +37,59 @@ public class BattleTests {
         Game.NoExceptions();
     }
 }
+
+public class TurnTests {
+    static BoardGame StartMatch() {
+        Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
+        Game.PickFromRoster("Seeker");
+        Game.Click(3, 5);
+        var board = Game.Get<BoardGame>();
+        board.BeginMatch();
+        Engine.Run(2);
+        return board;
+    }
+
+    [Fact]
+    public void ArrowKeysMoveTheActiveUnitAndUndoRestoresIt() {
+        var board = StartMatch();
+        var unit = board.GetActiveUnit();
+        Assert.Equal(new Vector2Int(3, 5), (Vector2Int)unit.GetHead());
+        Input.SetKey(KeyCode.RightArrow, true);
+        Engine.Step();
+        Input.SetKey(KeyCode.RightArrow, false);
+        Engine.Step();
+        Assert.Equal(new Vector2Int(4, 5), (Vector2Int)unit.GetHead());
+        Assert.Equal(2, unit.size);
+        board.Undo();
+        Assert.Equal(new Vector2Int(3, 5), (Vector2Int)unit.GetHead());
+        Assert.Equal(1, unit.size);
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void SkippingTheLastUnitLetsTheEnemyPlayAndANewRoundStart() {
+        var board = StartMatch();
+        board.skipUnit();
+        Engine.Run(600);
+        Assert.Equal(1, board.GetCurrentRound());
+        Assert.Equal(phase.AwaitingInput, board.currentPhase);
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void VictoryBeatsTheNodeAndReturnsToTheMapWithItsPopup() {
+        var board = StartMatch();
+        board.ForceEndMatchVictory();
+        Engine.Run(30);
+        var map = Game.Get<NetMapManager>();
+        var node = map.GetNodeByName("level1");
+        Assert.Equal(NodeState.Beaten, node.nodeState);
+        Assert.Equal(NodeState.Available, map.GetNodeByName("level2").nodeState);
+        Assert.Equal(500, Game.Get<SaveManager>().GetPlayerCredits());
+        Assert.True(Game.Get<TopLevelGameManager>().IsMapView());
+        Assert.True(Game.Field<LevelInfoPopupScript>(map, "_levelInfoPopupScript").gameObject.activeSelf);
+        Assert.True(SaveUtil.DoesSaveExist("saveGame"));
+        Game.NoExceptions();
+    }
+}

@@ -1,0 +1,35 @@
+using System.Linq;
+using NightfallHD;
+using UnityEngine;
+using Xunit;
+
+public class CampaignTests {
+    [Fact]
+    public void NewGameFromTheMenuOpensTheBoardSceneWithANewSave() {
+        Game.Load(Scenes.Menu);
+        var menu = Game.Get<NightfallMenuManager>();
+        menu.newGameScript.inputField.text = "run1";
+        menu.CreateNewSaveGameAndLaunch();
+        Engine.Run(3);
+        Assert.Equal(Scenes.Board, Engine.activeScene);
+        Assert.Equal("run1", PlayerPrefs.GetString("lastPlayedSave"));
+        Assert.Equal(4, Game.Get<SaveManager>().GetCopyOfPlayerInventory().Count);
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void MasterShopSellsAUnitThatIsSaved() {
+        Game.Load(Scenes.Board);
+        var map = Game.Get<NetMapManager>();
+        Game.Get<InGameEditor>().OnClickToggleDevMode(true);
+        Game.ClickNode(map.GetNodeByName("masterShop"));
+        map.OnClickPlayLevel();
+        Engine.Run(2);
+        var shop = Object.FindObjectOfType<ShopScrollViewScript>();
+        shop.GetComponentsInChildren<BaseUnitImageScrollViewScript>().First(e => e.baseUnitSO.name == "Guru").OnClickUnitSelected();
+        shop.OnClickBuyButton();
+        Assert.Contains(Game.Get<SaveManager>().GetCopyOfPlayerInventory(), u => u.name == "Guru");
+        Assert.Contains("Guru", SaveUtil.LoadSave("saveGame").inventory);
+        Game.NoExceptions();
+    }
+}
