@@ -93,3 +93,26 @@ public class TurnTests {
         Game.NoExceptions();
     }
 }
+
+public class ActionTests {
+    [Fact]
+    public void BaseAttackDeletesTheEnemyInRange() {
+        Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
+        var board = Game.Get<BoardGame>();
+        board.SpawnUnitAt(1, 1, "Guard Pup", 4, 5);
+        var enemy = board.GetUnitAt(4, 5);
+        Game.PickFromRoster("Seeker");
+        Game.Click(3, 5);
+        board.BeginMatch();
+        Engine.Run(2);
+        Assert.Equal("Seeker", board.GetActiveUnit().getName());
+        board.setActiveUnitToActionMode(0);
+        Assert.Equal(interactionMode.AwaitAction, board.currentInteraction);
+        Game.Click(4, 5);
+        Engine.Run(120);
+        Assert.True(enemy.isDead);
+        Assert.Null(board.GetUnitAt(4, 5));
+        Game.NoExceptions();
+    }
+}

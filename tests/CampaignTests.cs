@@ -33,3 +33,34 @@ public class CampaignTests {
         Game.NoExceptions();
     }
 }
+
+public class ResumeTests {
+    [Fact]
+    public void ShopConversationsRunAndTheSaveResumes() {
+        Game.Load(Scenes.Board);
+        var map = Game.Get<NetMapManager>();
+        map.GetNodeByName("level1").SetNodeState(NodeState.Beaten);
+        map.SetSecurityLevelAndPopup(2);
+        var shop = map.GetNodeByName("shop1");
+        Game.ClickNode(shop);
+        map.OnClickPlayLevel();
+        Assert.False(map.IsInteractable());
+        Engine.Run(3);
+        Assert.Equal("shop1 visit", PixelCrushers.DialogueSystem.DialogueSystemTrigger.started[^1]);
+        Assert.True(map.IsInteractable());
+        Assert.Equal(ConvoState.Viewed, shop.convoState);
+        map.ToggleNightfall();
+        Engine.Run(40);
+        Assert.True(map.IsMidnight());
+        Game.Get<SaveManager>().PerformSave();
+
+        Engine.LoadSceneNow(Scenes.Board);
+        Engine.Run(2);
+        map = Game.Get<NetMapManager>();
+        Assert.True(map.IsMidnight());
+        Assert.Equal(2, Game.Get<SaveManager>().GetPlayerSecurityLevel());
+        Assert.Equal(NodeState.Beaten, map.GetNodeByName("level1").nodeState);
+        Assert.Equal(ConvoState.Viewed, map.GetNodeByName("shop1").convoState);
+        Game.NoExceptions();
+    }
+}
