@@ -18,7 +18,6 @@ public class LTDescr
 
     public LTDescr setEase(LeanTweenType type) { ease = type; return this; }
     public LTDescr setOnComplete(Action action) { onComplete = action; return this; }
-    public LTDescr setDelay(float seconds) { delay = seconds; return this; }
 
     internal static float Ease(LeanTweenType type, float t)
     {
@@ -103,5 +102,4 @@ public static class LeanTween
     public static LTDescr value(GameObject go, Action<float> callOnUpdate, float from, float to, float time) =>
         Add(go, time, () => t => callOnUpdate(t >= 1 ? to : from + (to - from) * t));
     public static LTSeq sequence(bool initSequence = true) => new LTSeq();
-    public static void cancel(GameObject go) => tweens.RemoveAll(t => t.target == go);
 }

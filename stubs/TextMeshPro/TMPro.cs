@@ -13,7 +13,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
     public abstract class TMP_InputValidator : ScriptableObject
     {
@@ -23,7 +22,6 @@ namespace TMPro
     public class TMP_InputField : Selectable
     {
         public string text = "";
-        public TMP_InputValidator inputValidator;
     }
 
     public class TMP_Dropdown : Selectable
@@ -31,7 +29,6 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }

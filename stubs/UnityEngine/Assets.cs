@@ -49,9 +49,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(x, 0, width - 1) + Mathf.Clamp(y, 0, height - 1) * width];
         public void SetPixel(int x, int y, Color c) => Pixels[x + y * width] = c;
-        public Color32[] GetPixels32() => (Color32[])Pixels.Clone();
-        public void SetPixels32(Color32[] colors) => pixels = (Color32[])colors.Clone();
-        public void Apply() { }
     }
 
     public class RenderTexture : Texture
@@ -59,13 +56,11 @@ namespace UnityEngine
         public Experimental.Rendering.GraphicsFormat graphicsFormat => Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm;
         public RenderTexture(int width, int height) { this.width = width; this.height = height; }
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height);
-        public static void ReleaseTemporary(RenderTexture rt) { }
     }
 
     public class Sprite : Object
     {
         public Texture2D texture { get; internal set; }
-        public static Sprite Create(Texture2D texture) => new Sprite { texture = texture, name = texture.name };
     }
 
     public static class Graphics
@@ -235,7 +230,5 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value.ToString());
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void Save() { }
     }
 }

@@ -17,12 +17,9 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public bool orthographic = true;
         public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public Color backgroundColor = Color.black;
-        public RenderTexture targetTexture;
         [SerializeField] bool customProjection;
         [SerializeField] Matrix4x4 custom;
 
-        public static Camera main => Object.FindObjectOfType<Camera>();
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;
@@ -58,7 +55,6 @@ namespace UnityEngine
         public bool enabled = true;
         public Material sharedMaterial;
         public Material material { get => sharedMaterial ?? (sharedMaterial = new Material()); set => sharedMaterial = value; }
-        public int sortingOrder;
         public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
@@ -66,32 +62,27 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
         /// <summary>Size in world units of the sprite at scale 1 (the host sets it; 1x1 by default).</summary>
         public Vector2 size = new Vector2(1, 1);
         public override Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 0)));
     }
 
     public class MeshRenderer : Renderer { }
-    public class LineRenderer : Renderer { }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
         public int playCount;
         public void Play() { isPlaying = true; playCount++; }
-        public void Stop() => isPlaying = false;
     }
 
     public class Collider : Component { public bool enabled = true; }
     public class BoxCollider : Collider { }
-    public class BoxCollider2D : Collider { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
         public bool isPlaying { get; private set; }
         /// <summary>Every clip played through this source, in order.</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
@@ -103,7 +94,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None, A, D, E, Q, S, W, UpArrow, DownArrow, LeftArrow, RightArrow, LeftAlt, LeftShift,
-        Space, Escape, Return, Mouse0, Mouse1, Mouse2,
+        Mouse0, Mouse1, Mouse2,
     }
 
     /// <summary>Keys, buttons, pointer and scroll, set by the host; Down/Up hold for the frame of the change.</summary>
@@ -126,14 +117,12 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.All)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

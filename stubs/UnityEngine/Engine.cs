@@ -275,7 +275,6 @@ namespace UnityEngine
         internal string sceneName;
         public bool isDone { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public float progress => isDone ? 1f : 0.9f;
     }
 
     public static class Time
@@ -285,8 +284,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; } = Engine.FrameTime;
         public static float timeSinceLevelLoad => time - levelLoadTime;
         public static float realtimeSinceStartup => time;
-        public static float unscaledTime => time;
-        public static int frameCount => Engine.frame;
     }
 
     public static class Application
@@ -303,7 +300,6 @@ namespace UnityEngine
                 return dir;
             }
         }
-        public static void Quit() => Engine.Quit();
     }
 
     public static class Debug
@@ -311,7 +307,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogException(Exception ex) => Engine.Report(ex);
     }
 }
 

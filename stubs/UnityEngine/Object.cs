@@ -200,9 +200,7 @@ namespace UnityEngine
         internal bool awoken, started, onEnableSent;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.StartCoroutine(this, Repeat(methodName, time, repeatRate));
-        public void Invoke(string methodName, float time) => Engine.StartCoroutine(this, Repeat(methodName, time, -1));
         IEnumerator Repeat(string methodName, float time, float rate)
         {
             yield return new WaitForSeconds(time);
@@ -213,7 +211,6 @@ namespace UnityEngine
                 yield return new WaitForSeconds(rate);
             }
         }
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>Deep copy of a GameObject hierarchy, as Instantiate makes it.</summary>

@@ -16,7 +16,6 @@ namespace UnityEngine.Rendering
     public struct AsyncGPUReadbackRequest
     {
         public bool hasError { get; internal set; }
-        public bool done => true;
         public void WaitForCompletion() { }
     }
 
@@ -81,7 +80,6 @@ namespace Unity.Collections
         public NativeArray(int length, Allocator allocator) { items = new T[length]; }
         public NativeArray(T[] array, Allocator allocator) { items = (T[])array.Clone(); }
         public int Length => items?.Length ?? 0;
-        public bool IsCreated => items != null;
         public T this[int index] { get => items[index]; set => items[index] = value; }
         public T[] ToArray() => (T[])items.Clone();
         public void Dispose() { }
