@@ -53,3 +53,34 @@ public class EditorTests {
         Game.NoExceptions();
     }
 }
+
+public class ContextMenuTests {
+    [Fact]
+    public void RightClickOnACreditEditsItsValueAndOnAUnitPlacesATail() {
+        Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
+        var editor = Game.Get<InGameEditor>();
+        editor.OnClickToggleDevMode(true);
+        var board = Game.Get<BoardGame>();
+        var tile = board.GetTileAt(6, 6);
+        Input.SetMouseButton(1, true);
+        tile.gameObject.SendMessage("OnMouseOver");
+        Input.SetMouseButton(1, false);
+        Engine.Step();
+        var input = Game.Field<GameObject>(editor, "_rightClickInput").GetComponent<TMPro.TMP_InputField>();
+        Assert.Equal(board.GetAllCredits()[new Vector2Int(6, 6)].ToString(), input.text);
+        input.text = "not a number";
+        editor.OnChangeRightClickInput(input.text);
+        input.text = "777";
+        editor.OnChangeRightClickInput(input.text);
+        Assert.Equal(777, board.GetAllCredits()[new Vector2Int(6, 6)]);
+
+        editor.OnClickRightMouseTileAt(12, 4);
+        editor.OnClickPlaceTailButton();
+        Game.Click(12, 6);
+        Assert.Equal(1, board.GetUnitAt(12, 4).size);
+        Game.Click(12, 5);
+        Assert.Equal(2, board.GetUnitAt(12, 4).size);
+        Game.NoExceptions();
+    }
+}
