@@ -112,7 +112,7 @@ namespace UnityEngine
             else if (b is MonoBehaviour mb && mb.onEnableSent) { mb.onEnableSent = false; Invoke(mb, "OnDisable", null, false); }
         }
 
-        internal static void HierarchyActivityChanged(GameObject go, bool wasLive, bool sameSelf = false)
+        internal static void HierarchyActivityChanged(GameObject go, bool wasLive)
         {
             Propagate(go, wasLive, go.live);
         }

@@ -234,7 +234,7 @@ namespace UnityEngine
             copyGo.name = srcGo.name + "(Clone)";
             if (parent != null) copyGo.transform.SetParent(parent, false);
             if (place) { copyGo.transform.position = pos; copyGo.transform.rotation = rot; }
-            if (copyGo.live) Engine.HierarchyActivityChanged(copyGo, false, true);
+            if (copyGo.live) Engine.HierarchyActivityChanged(copyGo, false);
             return (T)map[original];
         }
 

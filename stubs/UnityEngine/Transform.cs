@@ -31,7 +31,7 @@ namespace UnityEngine
             bool was = gameObject.live;
             SetParentSilently(newParent);
             if (worldPositionStays) { position = pos; rotation = rot; }
-            Engine.HierarchyActivityChanged(gameObject, was, true);
+            Engine.HierarchyActivityChanged(gameObject, was);
         }
         internal void SetParentSilently(Transform newParent)
         {
