@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,7 @@ public class UIManager : StaticInstance<UIManager> {
     [SerializeField] private TierInventoryScript _roster;
     [SerializeField] private UnitInfoScript _unitInfo;
     [SerializeField] private GameObject _indicatorArrowPrefab;
+    [SerializeField] private EnemyInfoScrollViewScript _enemyInfo;
 
     private List<BaseUnitSO> _rosterUnits = new List<BaseUnitSO>();
     private BaseUnitSO _selectedProgram;
@@ -42,6 +44,7 @@ public class UIManager : StaticInstance<UIManager> {
             _rosterUnits = StaticInstance<SaveManager>.Instance.GetCopyOfPlayerInventory();
         }
         _roster.SetContent(_rosterUnits);
+        _enemyInfo.SetContent(StaticInstance<BoardGame>.Instance.getOutOfFactionUnits(BoardGame.PLAYER_ID).Select(u => u.unitType).Distinct().ToList());
         SetIndicatorArrows(!StaticInstance<TopLevelGameManager>.Instance.IsDevModeEnabled());
     }
 
@@ -67,6 +70,7 @@ public class UIManager : StaticInstance<UIManager> {
         }
         _selectedProgram = null;
         _roster.SetContent(_rosterUnits);
+        _enemyInfo.SetContent(StaticInstance<BoardGame>.Instance.getOutOfFactionUnits(BoardGame.PLAYER_ID).Select(u => u.unitType).Distinct().ToList());
         SetIndicatorArrows(_arrows.Count > 0);
     }
 

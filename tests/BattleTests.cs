@@ -38,6 +38,47 @@ public class BattleTests {
     }
 }
 
+public class UnitInfoTests {
+    static string Text(UnitInfoScript info, string field) => Game.Field<TMPro.TMP_Text>(info, field).text;
+
+    [Fact]
+    public void UnitInfoShowsStatsColouredAgainstTheDefinitionAndTheChosenAction() {
+        Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
+        var board = Game.Get<BoardGame>();
+        var ui = Game.Get<UIManager>();
+        var info = Game.Field<UnitInfoScript>(ui, "_unitInfo");
+        Assert.Equal(2, Game.Field<EnemyInfoScrollViewScript>(ui, "_enemyInfo").GetComponentsInChildren<UnitInfoScript>().Length);
+        Game.PickFromRoster("Hack");
+        Game.Click(3, 5);
+        board.BeginMatch();
+        var button1 = Game.Field<GameObject>(info, "_button1");
+        Assert.Equal("Dice (3)", button1.GetComponentInChildren<TMPro.TMP_Text>().text);
+        Assert.False(button1.GetComponent<UnityEngine.UI.Button>().interactable);
+
+        var pup = board.GetUnitAt(12, 4);
+        pup.increaseSpeed(-1);
+        pup.increaseDamage(1);
+        Game.Click(12, 4);
+        Assert.Equal("Guard Pup", Text(info, "_name"));
+        Assert.Equal("1", Text(info, "_movesValue"));
+        Assert.Equal(Color.red, Game.Field<TMPro.TMP_Text>(info, "_movesValue").color);
+        Assert.Equal(Color.green, Game.Field<TMPro.TMP_Text>(info, "_strengthValue").color);
+        Assert.Equal(Color.white, Game.Field<TMPro.TMP_Text>(info, "_maxSizeValue").color);
+        Assert.Equal(pup.unitType.FlavorText, Text(info, "_flavorText"));
+        Game.Field<GameObject>(info, "_button0").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal("Deletes 2 sectors from target", Text(info, "_actionFlavorText"));
+        Assert.Equal("Range 1", Text(info, "_actionRange"));
+
+        // the hack again: its action button arms the action and shows it
+        Game.Click(3, 5);
+        Game.Field<GameObject>(info, "_button0").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(interactionMode.AwaitAction, board.currentInteraction);
+        Assert.Equal("Slice", Game.Field<TMPro.TMP_Text>(Object.FindObjectOfType<AbilityDefInfoScript>(), "_actionName").text);
+        Game.NoExceptions();
+    }
+}
+
 public class TurnTests {
     static BoardGame StartMatch() {
         Game.Load(Scenes.Board);
@@ -70,11 +111,127 @@ public class TurnTests {
     [Fact]
     public void SkippingTheLastUnitLetsTheEnemyPlayAndANewRoundStart() {
         var board = StartMatch();
+        var pup = board.GetUnitAt(12, 4);
         board.skipUnit();
         Engine.Run(600);
         Assert.Equal(1, board.GetCurrentRound());
         Assert.Equal(phase.AwaitingInput, board.currentPhase);
+        // the guard pup walks its two moves towards the seeker
+        Assert.Equal(G3Utils.Manhattan(12, 4, 3, 5) - 2, G3Utils.Manhattan(pup.GetHead().x, pup.GetHead().y, 3, 5));
+        Assert.Equal(3, board.GetUnitAt(3, 5).movesRemaining);
         Game.NoExceptions();
+    }
+
+    [Fact]
+    public void AnEnemyBesideTheLastProgramDeletesItForADefeat() {
+        Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
+        var board = Game.Get<BoardGame>();
+        Game.PickFromRoster("Seeker");
+        Game.Click(3, 5);
+        board.SpawnUnitAt(1, 1, "Sentinel", 4, 5);
+        board.BeginMatch();
+        board.skipUnit();
+        Engine.Run(600);
+        Assert.Equal(phase.MatchEndedDefeat, board.currentPhase);
+        var map = Game.Get<NetMapManager>();
+        Assert.Equal(NodeState.Available, map.GetNodeByName("level1").nodeState);
+        Assert.Equal(0, Game.Get<SaveManager>().GetPlayerCredits());
+        Assert.True(Game.Get<TopLevelGameManager>().IsMapView());
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void RestartDuringTheEnemyTurnReloadsTheLevelAfterIt() {
+        var board = StartMatch();
+        board.skipUnit();
+        Assert.Equal(phase.AiTurn, board.currentPhase);
+        board.RestartLevel();
+        Engine.Run(600);
+        Assert.Equal(phase.Init, board.currentPhase);
+        Assert.Null(board.GetUnitAt(3, 5));
+        Assert.Equal(2, board.GetCountOpenUploadSpots());
+        Assert.Equal("Guard Pup", board.GetUnitAt(12, 4).getName());
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void LegalMovesAreOneOrthogonalStepOntoOpenFreeTiles() {
+        var board = StartMatch();
+        var seeker = board.GetActiveUnit();
+        var sentinel = board.GetUnitAt(10, 8);
+        var at = new Vector2Int(3, 5);
+        Assert.True(seeker.IsValidMove(at, new Vector2Int(4, 5)));
+        Assert.False(seeker.IsValidMove(at, new Vector2Int(4, 6)));
+        Assert.False(seeker.IsValidMove(at, new Vector2Int(5, 5)));
+        board.GetTileAt(3, 4).SetTerrain(TerrainType.nothing);
+        Assert.False(seeker.IsValidMove(at, new Vector2Int(3, 4)));
+        Assert.False(seeker.IsValidMove(new Vector2Int(10, 7), new Vector2Int(10, 8)));
+        Assert.True(sentinel.IsValidMove(new Vector2Int(10, 8), new Vector2Int(11, 8)));
+        // credits block enemies only
+        board.SpawnBoardItemAt(board._creditSO, 9, 8);
+        Assert.False(sentinel.IsValidMove(new Vector2Int(10, 8), new Vector2Int(9, 8)));
+        board.SpawnBoardItemAt(board._creditSO, 2, 5);
+        Assert.True(seeker.IsValidMove(at, new Vector2Int(2, 5)));
+    }
+
+    [Fact]
+    public void TheBodyGrowsToItsMaxSizeThenDropsItsTailAndMayCrossItself() {
+        var board = StartMatch();
+        var seeker = board.GetActiveUnit();
+        seeker.movesRemaining = 6;
+        foreach (var (x, y) in new[] { (4, 5), (4, 6), (3, 6) }) Game.Click(x, y);
+        Assert.Equal(3, seeker.size);
+        Assert.Null(board.GetUnitAt(3, 5));
+        // onto its own tail end
+        Game.Click(3, 5);
+        Assert.Equal(3, seeker.size);
+        Assert.Equal(seeker, board.GetUnitAt(3, 5));
+        Assert.Null(board.GetUnitAt(4, 5));
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void UndoPutsBackTheCollectedCredit() {
+        Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
+        var board = Game.Get<BoardGame>();
+        board.SpawnBoardItemAt(board._creditSO, 4, 5);
+        Game.PickFromRoster("Seeker");
+        Game.Click(3, 5);
+        board.BeginMatch();
+        Game.Click(4, 5);
+        Assert.Null(board.GetBoardItemAt(4, 5));
+        board.Undo();
+        Assert.Equal(board._creditSO, board.GetBoardItemAt(4, 5));
+        Game.Click(4, 5);
+        board.ForceEndMatchVictory();
+        // the node's reward of 500 and the credit's 100
+        Assert.Equal(600, Game.Get<SaveManager>().GetPlayerCredits());
+    }
+
+    [Fact]
+    public void CreditsAreRolledFromTheSecurityLevelOrKeepTheLevelsValue() {
+        Game.Load(Scenes.Board);
+        var map = Game.Get<NetMapManager>();
+        map.GetNodeByName("level1").securityLevel = 0;
+        Game.PlayNode("level1");
+        Assert.All(Game.Get<BoardGame>().GetAllCredits().Values, v => Assert.Equal(100, v));
+        map.GetNodeByName("level1").securityLevel = 9;
+        Game.Get<BoardGame>().RestartLevel();
+        var level = Game.Get<BoardGame>().GetLevelData();
+        Assert.Equal(level.credits.Select(c => c.value).OrderBy(v => v), Game.Get<BoardGame>().GetAllCredits().Values.OrderBy(v => v));
+    }
+
+    [Fact]
+    public void AStarGoesAroundWallsAndFindsNothingWhenTheGoalIsClosedIn() {
+        var board = StartMatch();
+        var seeker = board.GetActiveUnit();
+        Assert.Equal(3, seeker.AStar(new Vector2Int(6, 5), new Vector2Int(3, 5)).Count);
+        foreach (var y in new[] { 4, 5, 6 }) board.GetTileAt(4, y).SetTerrain(TerrainType.nothing);
+        Assert.Equal(7, seeker.AStar(new Vector2Int(6, 5), new Vector2Int(3, 5)).Count);
+        foreach (var (x, y) in new[] { (5, 5), (7, 5), (6, 4), (6, 6) }) board.GetTileAt(x, y).SetTerrain(TerrainType.nothing);
+        Assert.Null(seeker.AStar(new Vector2Int(6, 5), new Vector2Int(3, 5)));
     }
 
     [Fact]
