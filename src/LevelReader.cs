@@ -92,7 +92,7 @@ public class LevelReader : Singleton<LevelReader> {
     }
 
     void Write(string levelName) {
-
+        this.levelName = levelName;
         string bj = JsonUtility.ToJson(createLevelDataFromBoardGameState(_boardGame));
 
         File.WriteAllText(GetFilePath(levelName), bj);
@@ -104,7 +104,7 @@ public class LevelReader : Singleton<LevelReader> {
 
     /// <summary>
     /// Returns null when there is no board. The level name comes from this component's serialized
-    /// field, not from the editor input, and the company comes from the editor's current backdrop.
+    /// field (the name last written), and the company comes from the editor's current backdrop.
     /// </summary>
     public LevelData createLevelDataFromBoardGameState(BoardGame board) { 
         if (board == null) {
@@ -117,7 +117,7 @@ public class LevelReader : Singleton<LevelReader> {
         levelData.name = levelName;
         levelData.company = StaticInstance<InGameEditor>.Instance.GetCompany().GetName();
         levelData.playerInventory = new List<string>();
-        if (board.GetLevelData().playerInventory != null) {
+        if (board.GetLevelData()?.playerInventory != null) {
             Debug.Log("write player inv");
             levelData.playerInventory = board.GetLevelData().playerInventory;
         }

@@ -19,17 +19,7 @@ public class TopLevelGameManager : StaticInstance<TopLevelGameManager> {
     [SerializeField] private GameObject _dialogSkipButton;
     [SerializeField] private ThemeSO _theme;
 
-    private bool _devMode = false;
     private bool _mapView = true;
-
-    protected override void Awake() {
-        base.Awake();
-        InGameEditor.OnDevModeToggled += OnDevModeToggled;
-    }
-
-    private void OnDestroy() {
-        InGameEditor.OnDevModeToggled -= OnDevModeToggled;
-    }
 
     private void Start() {
         pauseMenu.OnStart();
@@ -50,16 +40,13 @@ public class TopLevelGameManager : StaticInstance<TopLevelGameManager> {
                 StaticInstance<BoardGame>.Instance.OnDirKeyPress(dir);
             }
         }
-        if (_devMode && Input.GetMouseButtonDown(1)) {
+        if (IsDevModeEnabled() && Input.GetMouseButtonDown(1)) {
             StaticInstance<InGameEditor>.Instance.OnClickRightMouse();
         }
     }
 
-    private void OnDevModeToggled(bool state) {
-        _devMode = state;
-    }
-
-    public bool IsDevModeEnabled() { return _devMode; }
+    /// <summary>Dev mode is the board's editor flag, which the editor sets before it acts on it.</summary>
+    public bool IsDevModeEnabled() { return StaticInstance<BoardGame>.Instance.editorMode; }
 
     public bool IsMapView() { return _mapView; }
 

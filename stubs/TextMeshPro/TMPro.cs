@@ -33,6 +33,9 @@ namespace TMPro
             public OptionData(string text) { this.text = text; }
         }
         public List<OptionData> options = new List<OptionData>();
-        public int value;
+        public UnityEngine.Events.UnityEvent<int> onValueChanged = new UnityEngine.Events.UnityEvent<int>();
+        int _value;
+        /// <summary>A user's choice: a new value fires onValueChanged.</summary>
+        public int value { get => _value; set { if (_value == value) return; _value = value; onValueChanged.Invoke(value); } }
     }
 }
