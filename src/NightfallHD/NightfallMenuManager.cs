@@ -86,7 +86,7 @@ namespace NightfallHD
 
         public AsyncOperation PreloadBoardScene()
         {
-            var aOp = SceneManager.LoadSceneAsync("BoardScene");
+            var aOp = this.boardOperation = SceneManager.LoadSceneAsync("BoardScene");
             // The scene loads in the background but does not switch until allowSceneActivation is
             // set to true.
             aOp.allowSceneActivation = false;
