@@ -318,6 +318,8 @@ public class PEDTextWallScript : MonoBehaviour
             }
         }
 
+        // Cleared again so that SetContent's Gather collects the new cells, their texts and lines.
+        rowCols.Clear();
         SetContent();
         SetColor();
     }
