@@ -197,11 +197,14 @@ public class TurnTests {
         Game.PlayNode("level1");
         var board = Game.Get<BoardGame>();
         board.SpawnBoardItemAt(board._creditSO, 4, 5);
+        board.GetAllCredits()[new Vector2Int(4, 5)] = 100;
         Game.PickFromRoster("Seeker");
         Game.Click(3, 5);
         board.BeginMatch();
         Game.Click(4, 5);
         Assert.Null(board.GetBoardItemAt(4, 5));
+        Assert.Equal("100 Credits", Object.FindObjectOfType<AlertPopupScript>().message.text);
+        Assert.Contains(Game.Get<SoundManager>().credit, Game.Field<AudioSource>(Game.Get<SoundManager>(), "_soundSource").played);
         board.Undo();
         Assert.Equal(board._creditSO, board.GetBoardItemAt(4, 5));
         Game.Click(4, 5);
@@ -221,6 +224,34 @@ public class TurnTests {
         Game.Get<BoardGame>().RestartLevel();
         var level = Game.Get<BoardGame>().GetLevelData();
         Assert.Equal(level.credits.Select(c => c.value).OrderBy(v => v), Game.Get<BoardGame>().GetAllCredits().Values.OrderBy(v => v));
+    }
+
+    [Fact]
+    public void CollectingTheLastDataObjectiveWinsTheMatch() {
+        Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
+        var board = Game.Get<BoardGame>();
+        board.SpawnBoardItemAt(board._dataObjectiveSO, 4, 5);
+        board.RecalcStartingObjectives();
+        Game.PickFromRoster("Seeker");
+        Game.Click(3, 5);
+        board.BeginMatch();
+        Game.Click(4, 5);
+        Assert.Equal(phase.MatchEndedVictory, board.currentPhase);
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void AnEnemyHemmedInByItsOwnTailStepsOntoItOnlyWithTheTrappedSelfSetting() {
+        foreach (var fix in new[] { true, false }) {
+            var board = StartMatch();
+            Game.Field<UnityEngine.UI.Toggle>(Game.Get<TopLevelGameManager>().pauseMenu, "_trappedSelfFix").isOn = fix;
+            foreach (var (x, y) in new[] { (9, 8), (10, 7), (10, 9) }) board.GetTileAt(x, y).SetTerrain(TerrainType.nothing);
+            var sentinel = board.GetUnitAt(10, 8);
+            board.skipUnit();
+            Engine.Run(600);
+            Assert.Equal(fix ? new Vector2Int(11, 8) : new Vector2Int(10, 8), (Vector2Int)sentinel.GetHead());
+        }
     }
 
     [Fact]

@@ -201,6 +201,12 @@ public class LevelFileTests {
         editor.GetLevelNameInput().text = "mine";
         editor.OnClickSaveLevelWithName();
         Assert.Equal("mine", Game.Get<NetMapManager>().GetNodeByName("mine").levelName);
+        // a level saved as default is on the board at the next start
+        editor.GetLevelNameInput().text = "default";
+        editor.OnClickSaveLevelWithName();
+        Engine.LoadSceneNow(Scenes.Board);
+        Engine.Run(2);
+        Assert.Equal(2, Game.Get<BoardGame>().getAllUnitsAsList().Count);
         Assert.True(File.Exists(Path.Combine(Game.DataDir, "Campaigns", Game.Get<NetMapManager>().campaignExportName, "Levels", "mine.json")));
     }
 }

@@ -198,17 +198,30 @@ public class EffectTests {
     }
 
     [Fact]
-    public void TheActiveUnitShimmersAndThemedEntriesTakeTheTheme() {
+    public void UnitsShimmerAndFlashAndThemedEntriesTakeTheTheme() {
         Game.Load(Scenes.Board);
         Game.PlayNode("level1");
         Game.PickFromRoster("Seeker");
         Game.Click(3, 5);
+        Game.PickFromRoster("Seeker");
+        Game.Click(3, 3);
         var board = Game.Get<BoardGame>();
         board.BeginMatch();
         Engine.Run(2);
-        var head = board.GetTileAt(3, 5);
-        head.SetUnitFlashing(true);
-        Assert.True(head.GetComponentsInChildren<ShimmerScript>(true).Any(s => s.enabled) || head.GetComponentsInChildren<FlashingEffectScript>(true).Any(s => s.enabled));
+        // waiting for a unit to be chosen: the heads shimmer
+        Game.Click(8, 8);
+        var shimmer = Game.Field<GameObject>(board.GetTileAt(3, 3), "_unit").GetComponent<ShimmerScript>();
+        Assert.True(shimmer.enabled);
+        var alphas = Enumerable.Range(0, 40).Select(_ => { Engine.Step(); return shimmer.spriteRenderer.color.a; }).ToList();
+        Assert.True(alphas.Max() - alphas.Min() > 0.5f);
+        // a unit at its full length flashes its tail
+        Game.Click(3, 5);
+        Game.Click(4, 5);
+        Game.Click(4, 6);
+        var flashing = Game.Field<GameObject>(board.GetTileAt(3, 5), "_unit").GetComponent<FlashingEffectScript>();
+        Assert.True(flashing.enabled);
+        alphas = Enumerable.Range(0, 40).Select(_ => { Engine.Step(); return flashing.spriteRenderer.color.a; }).ToList();
+        Assert.Equal(new[] { 0f, 1f }, alphas.Distinct().OrderBy(a => a));
 
         var theme = ScriptableObject.CreateInstance<ThemeSO>();
         theme.TextColor1 = Color.blue;
