@@ -16,7 +16,10 @@ public class LevelInfoPopupScript : MonoBehaviour {
     [SerializeField] private Button _playButton;
     [SerializeField] private Button _cancelButton;
 
+    private NetMapNodeScript _node;
+
     public void Setup(NetMapNodeScript node, bool afterMatch) {
+        _node = node;
         _title.text = string.IsNullOrEmpty(node.levelDisplayName) ? node.levelName : node.levelDisplayName;
         _subtitle.text = node.subtitle;
         _description.text = node.description;
@@ -35,8 +38,9 @@ public class LevelInfoPopupScript : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
+    /// <summary>A locked node can be played only in dev mode.</summary>
     public void EnableDisableButtons(bool state) {
-        _playButton.interactable = state;
+        _playButton.interactable = state && (_node.nodeState != NodeState.Locked || StaticInstance<TopLevelGameManager>.Instance.IsDevModeEnabled());
         _cancelButton.interactable = state;
     }
 }

@@ -15,6 +15,23 @@ public class BattleTests {
         Assert.Equal(2, board.GetLevelUploadSpots().Length);
         // security level 1 rolls 250 to 340 in steps of 10
         Assert.All(board.GetAllCredits().Values, v => Assert.True(v >= 250 && v <= 340 && v % 10 == 0));
+        // the columns are revealed from the right
+        board.RestartLevel();
+        Engine.Run(8);
+        bool Shown(int x) => Game.Field<SpriteRenderer>(board.GetTileAt(x, 5), "_renderer").enabled;
+        Assert.True(Shown(13) && !Shown(2));
+        Engine.Run(60);
+        Assert.True(Shown(2));
+        Game.NoExceptions();
+    }
+
+    [Fact]
+    public void ALevelWithItsOwnInventoryFillsTheRosterWithIt() {
+        Game.Load(Scenes.Board);
+        Game.Get<NetMapManager>().GetNodeByName("DisarrayHQ").Unlock();
+        Game.PlayNode("DisarrayHQ");
+        var roster = Game.Field<TierInventoryScript>(Game.Get<UIManager>(), "_roster").GetComponentsInChildren<BaseUnitImageScrollViewScript>();
+        Assert.Equal(Game.Get<BoardGame>().GetLevelData().playerInventory.OrderBy(n => n), roster.Select(e => e.baseUnitSO.name).OrderBy(n => n));
         Game.NoExceptions();
     }
 

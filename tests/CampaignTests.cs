@@ -118,6 +118,12 @@ public class NetMapTests {
         Assert.Equal(4f, cam.y, 3);
         var popup = Game.Field<LevelInfoPopupScript>(map, "_levelInfoPopupScript");
         Assert.True(popup.gameObject.activeSelf);
+        Assert.False(Game.Field<UnityEngine.UI.Button>(popup, "_playButton").interactable);
+        Assert.True(Game.Field<UnityEngine.UI.Button>(popup, "_cancelButton").interactable);
+        Game.ClickNode(map.GetNodeByName("level1"));
+        Assert.Equal("Level 1", Text("_nodeTooltip"));
+        Assert.True(Game.Field<UnityEngine.UI.Button>(popup, "_playButton").interactable);
+        Game.ClickNode(level2);
         Assert.Same(level2.company.availableSelectedSprite, level2.GetComponentInChildren<SpriteRenderer>().sprite);
 
         var hq = map.GetNodeByName("masterShop");
