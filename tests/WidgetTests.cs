@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 public class WidgetTests {
-    static string Type(TMP_InputValidator validator, string typed) {
+    internal static string Type(TMP_InputValidator validator, string typed) {
         string text = "";
         int pos = 0;
         foreach (char ch in typed) {
@@ -18,6 +18,7 @@ public class WidgetTests {
     [Fact]
     public void PhoneValidatorFormatsTypedDigits() {
         Assert.Equal("(123) 456-7890", Type(ScriptableObject.CreateInstance<TMP_PhoneNumberValidator>(), "1234567890"));
+        Assert.Equal("(123) ", Type(ScriptableObject.CreateInstance<TMP_PhoneNumberValidator>(), "123"));
     }
 
     [Fact]
@@ -235,8 +236,7 @@ public class EffectTests {
 public class SampleTests {
     [Fact]
     public void DigitsOnlyAndTheDropdownSampleNeedsASelection() {
-        Assert.Equal("12", Type(ScriptableObject.CreateInstance<TMP_DigitValidator>(), "1a-2"));
-        Assert.Equal("(123) ", Type(ScriptableObject.CreateInstance<TMP_PhoneNumberValidator>(), "123"));
+        Assert.Equal("12", WidgetTests.Type(ScriptableObject.CreateInstance<TMP_DigitValidator>(), "1a-2"));
         Game.Load(Scenes.Menu);
         var go = new GameObject("DropdownSample");
         var sample = go.AddComponent<DropdownSample>();
@@ -252,16 +252,6 @@ public class SampleTests {
         withPlaceholder.value = 1;
         sample.OnButtonClick();
         Assert.Equal("Selected values:\n2 - 1", text.text);
-    }
-
-    static string Type(TMP_InputValidator validator, string typed) {
-        string text = "";
-        int pos = 0;
-        foreach (char ch in typed) {
-            char accepted = validator.Validate(ref text, ref pos, ch);
-            if (accepted != '\0' && text.Length < pos) text += accepted;
-        }
-        return text;
     }
 
     [Fact]
