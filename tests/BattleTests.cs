@@ -159,6 +159,17 @@ public class TurnTests {
     }
 
     [Fact]
+    public void ForcingTheEndIsADefeatThatSavesNothing() {
+        var board = StartMatch();
+        board.OnClickForceEndMatch();
+        Engine.Run(5);
+        Assert.Equal(phase.MatchEndedDefeat, board.currentPhase);
+        Assert.Equal(NodeState.Available, Game.Get<NetMapManager>().GetNodeByName("level1").nodeState);
+        Assert.False(SaveUtil.DoesSaveExist("saveGame"));
+        Assert.True(Game.Get<TopLevelGameManager>().IsMapView());
+    }
+
+    [Fact]
     public void RestartDuringTheEnemyTurnReloadsTheLevelAfterIt() {
         var board = StartMatch();
         board.skipUnit();

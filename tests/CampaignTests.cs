@@ -224,6 +224,7 @@ public class NetMapTests {
         Engine.Run(3);
         // once visited, the usual conversation with a Close button
         Assert.Equal("shop1 usual", PixelCrushers.DialogueSystem.DialogueSystemTrigger.started[^1]);
+        Assert.Equal("Close", Game.Field<GameObject>(Game.Get<TopLevelGameManager>(), "_dialogSkipButton").GetComponentInChildren<TMPro.TMP_Text>(true).text);
         map.OpenShop();
         var shop = Object.FindObjectOfType<ShopScrollViewScript>();
         var entries = shop.GetComponentsInChildren<BaseUnitImageScrollViewScript>();
