@@ -99,6 +99,12 @@ public class BackdropTests {
         Engine.Run(300);
         Assert.Equal(camStart, ped.cam.transform.localPosition);
         Assert.All(cells, c => Assert.True(c.gameObject.activeSelf));
+        // DoAnim switches on about a third of the walls each call, flickering
+        wall.gameObject.SetActive(false);
+        Random.InitState(1);
+        for (int i = 0; i < 20; i++) ped.DoAnim();
+        Engine.Run(120);
+        Assert.True(wall.gameObject.activeSelf);
         Game.NoExceptions();
     }
 
