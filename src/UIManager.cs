@@ -70,7 +70,6 @@ public class UIManager : StaticInstance<UIManager> {
         }
         _selectedProgram = null;
         _roster.SetContent(_rosterUnits);
-        _enemyInfo.SetContent(StaticInstance<BoardGame>.Instance.getOutOfFactionUnits(BoardGame.PLAYER_ID).Select(u => u.unitType).Distinct().ToList());
         SetIndicatorArrows(_arrows.Count > 0);
     }
 
