@@ -642,6 +642,7 @@ public class BoardGame : Singleton<BoardGame> {
         _boardItems = new ();
         _purgatory = new ();
         _uploadSpots = new ();
+        _creditItems = new ();
 
         foreach (var position in _tiles) {
             if (position.Value.x == 0 ||
@@ -677,6 +678,7 @@ public class BoardGame : Singleton<BoardGame> {
         _boardItems = new();
         _purgatory = new();
         _uploadSpots = new();
+        _creditItems = new();
 
         foreach (var position in _tiles) {
             // The playable x by y area is centred inside the fixed 16 by 13 board. For x = 10,

@@ -268,7 +268,7 @@ public class LevelReader : Singleton<LevelReader> {
     public List<string> GetAllFilenames() {
         DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath + "/");
         // Only the file names are returned, without the folder.
-        FileInfo[] info = dir.GetFiles("*.JSON", new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive });
+        FileInfo[] info = dir.GetFiles("*.JSON");
         List<string> s = new List<string>();
 
         foreach (FileInfo f in info) {

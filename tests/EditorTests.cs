@@ -215,10 +215,13 @@ public class NewMapTests {
     [Fact]
     public void GeneratedBoardsHaveAnEmptyBorderOrACentredClassicArea() {
         Game.Load(Scenes.Board);
+        Game.PlayNode("level1");
         var board = Game.Get<BoardGame>();
         var ui = Object.FindObjectOfType<GenerateMapUIScript>();
         ui.OnClickGenerateMap();
         Assert.Equal((16, 13), (board.getWidth(), board.getHeight()));
+        board.SpawnBoardItemAt(board._creditSO, 6, 6);
+        Assert.False(board.GetAllCredits().ContainsKey(new Vector2Int(6, 6)));
         Assert.Equal(TerrainType.nothing, board.GetTileAt(15, 12).terrain);
         Assert.Equal(TerrainType.open, board.GetTileAt(14, 11).terrain);
         Game.Field<GameObject>(ui, "_inputX").GetComponent<TMPro.TMP_InputField>().text = "x";

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum LeanTweenType { notUsed, linear, easeOutCubic, easeOutExpo, easeOutBounce, easeInOutCubic }
+public enum LeanTweenType { linear, easeOutCubic, easeOutExpo, easeOutBounce, easeInOutCubic }
 
 public class LTDescr
 {

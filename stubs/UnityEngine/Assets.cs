@@ -20,10 +20,7 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
     }
 
-    public class AudioClip : Object
-    {
-        public float length = 1f;
-    }
+    public class AudioClip : Object { }
 
     public class Material : Object
     {

@@ -15,7 +15,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
         public float nearClipPlane = 0.3f, farClipPlane = 1000f;
         [SerializeField] bool customProjection;
         [SerializeField] Matrix4x4 custom;
@@ -55,7 +54,6 @@ namespace UnityEngine
         public bool enabled = true;
         public Material sharedMaterial;
         public Material material { get => sharedMaterial ?? (sharedMaterial = new Material()); set => sharedMaterial = value; }
-        public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
     public class SpriteRenderer : Renderer
@@ -64,7 +62,7 @@ namespace UnityEngine
         public Color color = Color.white;
         /// <summary>Size in world units of the sprite at scale 1 (the host sets it; 1x1 by default).</summary>
         public Vector2 size = new Vector2(1, 1);
-        public override Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 0)));
+        public Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, new Vector3(size.x, size.y, 0)));
     }
 
     public class MeshRenderer : Renderer { }
@@ -93,7 +91,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, A, D, E, Q, S, W, UpArrow, DownArrow, LeftArrow, RightArrow, LeftAlt, LeftShift,
+        A, D, E, Q, S, W, UpArrow, DownArrow, LeftArrow, RightArrow, LeftAlt, LeftShift,
         Mouse0, Mouse1, Mouse2,
     }
 

@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly List<GameObject> all = new List<GameObject>();
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static AsyncOperation pendingLoad;
         public const float FrameTime = 1f / 60f;
         public static int frame;
@@ -25,7 +25,6 @@ namespace UnityEngine
         public static event Action AfterUpdate;
 
         public static void RegisterScene(string name, Action builder) => builders[name] = builder;
-        public static bool HasScene(string name) => builders.ContainsKey(name);
 
         /// <summary>Marks a GameObject hierarchy as an asset (a prefab): no messages, no scene search.</summary>
         public static GameObject MarkPrefab(GameObject go) { go.asset = true; return go; }
@@ -66,8 +65,9 @@ namespace UnityEngine
             AfterUpdate?.Invoke();
             foreach (var c in coroutines.ToList())
                 if (!c.done && c.wait is WaitForEndOfFrame && c.lastFrame < frame) Advance(c);
-            foreach (var p in pendingDestroy.ToList())
-                if (p.at <= Time.time) { pendingDestroy.Remove(p); DestroyNow(p.obj); }
+            var due = pendingDestroy.ToList();
+            pendingDestroy.Clear();
+            foreach (var o in due) DestroyNow(o);
             all.RemoveAll(g => g.destroyed);
             if (pendingLoad != null && pendingLoad.allowSceneActivation)
             {
@@ -125,9 +125,9 @@ namespace UnityEngine
                 if (child.gameObject.activeSelf) Propagate(child.gameObject, was, now);
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay = 0)
+        internal static void ScheduleDestroy(Object obj)
         {
-            if (!(obj is null) && !obj.destroyed) pendingDestroy.Add((obj, Time.time + delay));
+            if (!(obj is null) && !obj.destroyed) pendingDestroy.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)

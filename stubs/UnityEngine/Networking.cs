@@ -12,7 +12,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         readonly string url;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
@@ -26,6 +26,5 @@ namespace UnityEngine.Networking
             catch (Exception ex) { error = url.StartsWith("file:") ? ex.Message : "Cannot connect to destination host"; }
             return new UnityWebRequestAsyncOperation { isDone = true };
         }
-        public void Dispose() { }
     }
 }

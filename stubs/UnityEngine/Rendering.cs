@@ -8,7 +8,7 @@ using Unity.Collections;
 
 namespace UnityEngine.Experimental.Rendering
 {
-    public enum GraphicsFormat { None = 0, R8G8B8A8_UNorm = 8 }
+    public enum GraphicsFormat { R8G8B8A8_UNorm }
 }
 
 namespace UnityEngine.Rendering
@@ -72,7 +72,7 @@ namespace UnityEngine
 
 namespace Unity.Collections
 {
-    public enum Allocator { Invalid, None, Temp, TempJob, Persistent }
+    public enum Allocator { Persistent }
 
     public struct NativeArray<T> : IDisposable where T : struct
     {

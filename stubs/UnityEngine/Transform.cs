@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine.Transform: parent and ordered children, local and world placement
 // (translation, per-axis scale and rotation).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform _parent;
@@ -19,11 +18,8 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
             if (newParent == _parent) return;
@@ -55,11 +51,6 @@ namespace UnityEngine
         {
             get => localRotation.eulerAngles;
             set => localRotation = Quaternion.Euler(value);
-        }
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
         }
         public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;

@@ -75,7 +75,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left, Right }
         public InputButton button;
         public Vector2 position;
         public PointerEventData(EventSystem eventSystem) { }
