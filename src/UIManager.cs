@@ -3,14 +3,15 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// The battle UI: the roster of programs to upload, the unit info panel and the arrows that point
-/// at open upload spots.
+/// The battle UI: the roster of programs to upload, the unit info panel, the ability info and the
+/// arrows that point at open upload spots.
 /// </summary>
 public class UIManager : StaticInstance<UIManager> {
     [SerializeField] private TierInventoryScript _roster;
     [SerializeField] private UnitInfoScript _unitInfo;
     [SerializeField] private GameObject _indicatorArrowPrefab;
     [SerializeField] private EnemyInfoScrollViewScript _enemyInfo;
+    [SerializeField] private AbilityDefInfoScript _abilityDefInfo;
 
     private List<BaseUnitSO> _rosterUnits = new List<BaseUnitSO>();
     private BaseUnitSO _selectedProgram;
@@ -81,6 +82,15 @@ public class UIManager : StaticInstance<UIManager> {
     public void OnSetActiveUnit(BaseUnit unit) {
         SetUnitInfoText(unit);
         _unitInfo.SetUnitActionButtonDisplay(unit);
+    }
+
+    /// <summary>
+    /// An action button: shows the active unit's action in the ability info panel.
+    /// </summary>
+    public void OnClickActionButton(int actionNum) {
+        BaseUnit unit = StaticInstance<BoardGame>.Instance.GetActiveUnit();
+        if (unit == null) return;
+        _abilityDefInfo.SetText(unit.GetActionDefInstance(actionNum), unit.GetActionText(actionNum));
     }
 
     public void SetIndicatorArrows(bool state) {

@@ -83,13 +83,12 @@ public class UnitInfoTests {
         Assert.Equal(Color.green, Game.Field<TMPro.TMP_Text>(info, "_strengthValue").color);
         Assert.Equal(Color.white, Game.Field<TMPro.TMP_Text>(info, "_maxSizeValue").color);
         Assert.Equal(pup.unitType.FlavorText, Text(info, "_flavorText"));
-        Game.Field<GameObject>(info, "_button0").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        Assert.Equal("Deletes 2 sectors from target", Text(info, "_actionFlavorText"));
-        Assert.Equal("Range 1", Text(info, "_actionRange"));
 
-        // the hack again: its action button arms the action and shows it
+        // the hack again: its action button shows the action, arms it and shows it in the ability info
         Game.Click(3, 5);
         Game.Field<GameObject>(info, "_button0").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal("Deals 2 damage", Text(info, "_actionFlavorText"));
+        Assert.Equal("Range 1", Text(info, "_actionRange"));
         Assert.Equal(interactionMode.AwaitAction, board.currentInteraction);
         Assert.Equal("Slice", Game.Field<TMPro.TMP_Text>(Object.FindObjectOfType<AbilityDefInfoScript>(), "_actionName").text);
         Game.NoExceptions();

@@ -47,8 +47,13 @@ public class ResumeTests {
         Assert.False(map.IsInteractable());
         Engine.Run(3);
         Assert.Equal("shop1 visit", PixelCrushers.DialogueSystem.DialogueSystemTrigger.started[^1]);
-        Assert.True(map.IsInteractable());
+        // the visit conversation opens the shop, which keeps the map still
+        Assert.True(Game.Field<GameObject>(map, "_shopObj").activeSelf);
+        Assert.False(map.IsInteractable());
         Assert.Equal(ConvoState.Viewed, shop.convoState);
+        map.OnClickCloseShopButton();
+        Engine.Run(3);
+        Assert.True(map.IsInteractable());
         map.ToggleNightfall();
         Engine.Run(40);
         Assert.True(map.IsMidnight());
@@ -112,7 +117,7 @@ public class NetMapTests {
         Assert.Same(Game.Field<Sprite>(map, "_lockedSprite"), Game.Field<GameObject>(map, "_nodeTooltip").GetComponentInChildren<UnityEngine.UI.Image>().sprite);
         Assert.False(Game.Field<GameObject>(map, "_nodeTooltip").GetComponentInChildren<UnityEngine.UI.Button>().interactable);
         Assert.Same(Game.Get<SoundManager>().rattleshort, Sounds()[^1]);
-        // the camera is held inside the 48 by 32 map: half of 32 less the view's half height
+        // the camera moves to the node, which lies inside the map's bounds
         var cam = Game.Get<TopLevelGameManager>().camera3D.transform.position;
         Assert.Equal(0f, cam.x, 3);
         Assert.Equal(4f, cam.y, 3);
@@ -148,7 +153,7 @@ public class NetMapTests {
         Input.SetKey(KeyCode.W, true);
         Engine.Run(120);
         Input.SetKey(KeyCode.W, false);
-        Assert.Equal(32 / 2f - 135 / 16f, cam.transform.position.y, 3);
+        Assert.Equal(36 / 2f - 135 / 16f, cam.transform.position.y, 3);
         Input.mousePosition = new Vector3(1000, 500, 0);
         Input.SetMouseButton(0, true);
         Engine.Step();
@@ -162,6 +167,7 @@ public class NetMapTests {
         Input.SetKey(KeyCode.E, false);
         Engine.Run(30);
         Assert.Equal(135 / 8f, cam.orthographicSize, 3);
+        Assert.Equal(36 / 2f - 135 / 8f, cam.transform.position.y, 3);
         Input.mouseScrollDelta = new Vector2(0, 1);
         Engine.Step();
         Input.mouseScrollDelta = Vector2.zero;
@@ -225,7 +231,6 @@ public class NetMapTests {
         // once visited, the usual conversation with a Close button
         Assert.Equal("shop1 usual", PixelCrushers.DialogueSystem.DialogueSystemTrigger.started[^1]);
         Assert.Equal("Close", Game.Field<GameObject>(Game.Get<TopLevelGameManager>(), "_dialogSkipButton").GetComponentInChildren<TMPro.TMP_Text>(true).text);
-        map.OpenShop();
         var shop = Object.FindObjectOfType<ShopScrollViewScript>();
         var entries = shop.GetComponentsInChildren<BaseUnitImageScrollViewScript>();
         Assert.Equal(new[] { "Hack", "Turbo" }, entries.Select(e => e.baseUnitSO.name));
@@ -247,6 +252,20 @@ public class NetMapTests {
     }
 
     [Fact]
+    public void NodesShowTheirStateAndAHiddenNodeCannotBeClickedUntilUnhidden() {
+        Map();
+        var level1 = map.GetNodeByName("level1");
+        Assert.Same(level1.company.availableSprite, level1.GetComponentInChildren<SpriteRenderer>().sprite);
+        var shop1 = map.GetNodeByName("shop1");
+        Assert.False(shop1.gameObject.activeSelf);
+        Game.ClickNode(shop1);
+        Assert.False(Game.Field<LevelInfoPopupScript>(map, "_levelInfoPopupScript").gameObject.activeSelf);
+        map.UnHideAndMoveToNode("shop1");
+        Assert.True(shop1.gameObject.activeSelf);
+        Game.NoExceptions();
+    }
+
+    [Fact]
     public void NodesPlayTheirFirstVisitConversationUntilBeatenAndTheHQIsViewedOnlyOnceBeaten() {
         Map();
         var level1 = map.GetNodeByName("level1");
@@ -255,6 +274,13 @@ public class NetMapTests {
         level1.Beaten();
         level1.RunConversation();
         Assert.Equal("level1 usual", PixelCrushers.DialogueSystem.DialogueSystemTrigger.started[^1]);
+        // a won level runs its conversation once, so none stays primed ahead of the HQ's
+        Engine.Run(2);
+        Game.ClickNode(map.GetNodeByName("level2"));
+        map.OnClickWinLevelDevMode();
+        map.OnClickNodeCancel();
+        Engine.Run(3);
+        Assert.Equal("level2 usual", PixelCrushers.DialogueSystem.DialogueSystemTrigger.started[^1]);
         var hq = map.GetNodeByName("DisarrayHQ");
         hq.Unlock();
         hq.convoState = ConvoState.Primed;
@@ -312,6 +338,7 @@ public class NetMapTests {
         Map();
         Game.Get<InGameEditor>().OnClickToggleDevMode(true);
         var level2 = map.GetNodeByName("level2");
+        level2.Unlock();
         Game.ClickNode(level2);
         map.OnClickWinLevelDevMode();
         Assert.Equal(NodeState.Beaten, level2.nodeState);
@@ -409,6 +436,10 @@ public class MenuTests {
         var menu = Game.Get<NightfallMenuManager>();
         menu.OpenSettings();
         Assert.True(menu.settingsMenu.IsOpen());
+        Game.Field<UnityEngine.UI.Toggle>(menu.settingsMenu, "_dynamicBackgrounds").isOn = false;
+        menu.settingsMenu.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "Close").onClick.Invoke();
+        Assert.False(menu.settingsMenu.IsOpen());
+        Assert.Equal(0, PlayerPrefs.GetInt("dynamicBackgrounds", 1));
         menu.PreloadBoardScene();
         Engine.Run(3);
         Assert.Equal(Scenes.Menu, Engine.activeScene);

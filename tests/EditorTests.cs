@@ -8,6 +8,7 @@ public class EditorTests {
     public void DevModeShowsTheEditorAndStopsTheArrows() {
         Game.Load(Scenes.Board);
         var editor = Game.Get<InGameEditor>();
+        Assert.False(Game.Field<GameObject>(editor, "_lineVert").activeSelf);
         editor.OnClickToggleDevMode(true);
         Assert.True(Game.Get<BoardGame>().editorMode);
         Assert.True(Game.Get<TopLevelGameManager>().IsDevModeEnabled());

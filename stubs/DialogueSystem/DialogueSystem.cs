@@ -1,6 +1,6 @@
 // Stand-in for the Pixel Crushers Dialogue System: a trigger names a conversation; the conversation
-// has no lines here, so TryStart starts it (OnConversationStart to the actor's object) and it ends on
-// the next frame (OnConversationEnd).
+// has no lines here, so TryStart starts it (OnConversationStart to the actor's object), it carries out
+// the actions the scene gave it on the next frame, and ends (OnConversationEnd).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,6 +19,8 @@ namespace PixelCrushers.DialogueSystem
         [ConversationPopup(true, false)] public string conversation;
         /// <summary>Every conversation started, in order.</summary>
         public static readonly List<string> started = new List<string>();
+        /// <summary>What the conversation's lines do, set by the scene; carried out while it runs.</summary>
+        public UnityEngine.Events.UnityEvent conversationActions = new UnityEngine.Events.UnityEvent();
 
         public void TryStart(Transform actor)
         {
@@ -26,12 +28,13 @@ namespace PixelCrushers.DialogueSystem
             started.Add(conversation);
             actor.gameObject.SendMessage("OnConversationStart", actor);
             var runner = actor.GetComponent<MonoBehaviour>();
-            if (runner != null) runner.StartCoroutine(End(actor));
+            if (runner != null) runner.StartCoroutine(End(actor, conversationActions));
         }
 
-        static IEnumerator End(Transform actor)
+        static IEnumerator End(Transform actor, UnityEngine.Events.UnityEvent actions)
         {
             yield return null;
+            actions.Invoke();
             if (actor != null) actor.gameObject.SendMessage("OnConversationEnd", actor);
         }
     }
