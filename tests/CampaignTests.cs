@@ -66,6 +66,13 @@ public class ResumeTests {
         Assert.Equal(2, Game.Get<SaveManager>().GetPlayerSecurityLevel());
         Assert.Equal(NodeState.Beaten, map.GetNodeByName("level1").nodeState);
         Assert.Equal(ConvoState.Viewed, map.GetNodeByName("shop1").convoState);
+        // the save lists the master shop as Available, yet only dev mode shows it
+        var master = map.GetNodeByName("masterShop");
+        Assert.False(master.gameObject.activeSelf);
+        Game.Get<InGameEditor>().OnClickToggleDevMode(true);
+        var sprite = master.GetComponentInChildren<SpriteRenderer>();
+        Assert.True(master.gameObject.activeSelf && sprite.gameObject.activeSelf && sprite.enabled);
+        Assert.Same(master.company.availableSprite, sprite.sprite);
         Game.NoExceptions();
     }
 }
