@@ -206,9 +206,8 @@ public class BaseUnit
         if (size < 1)
         {
             Debug.LogWarning("Drawing unit with no size");
-            // This yields once and then goes on drawing instead of stopping, unlike the early
-            // return in DrawTiles.
-            yield return null;
+            // Stops here, as DrawTiles does.
+            yield break;
         }
 
         bool useClassicConnectors = StaticInstance<TopLevelGameManager>.Instance.ShouldUseClassicConnectors();
@@ -479,7 +478,7 @@ public class BaseUnit
 
     public virtual ActionDefSO GetActionDef(int num)
     {
-        if (this.unitType.abilities.Count > 0)
+        if (this.unitType.abilities.Count > num)
         {
             if (this.unitType.abilities[num].actionDefinition)
             {
@@ -649,8 +648,7 @@ public class BaseUnit
     /// <summary>
     /// Fires the selected action at (x, y) if it lies within its Manhattan range of the head. The
     /// callback receives -1 when out of range, 0 when the target is not valid, and 1 when the
-    /// action resolved. The range and damage come from the selected ability, but the effect kind
-    /// comes from the default action definition.
+    /// action resolved. The range, damage and effect kind come from the selected ability.
     /// </summary>
     public virtual IEnumerator TryDoDefaultActionAnimated(int x, int y, Action<int> result)
     {
@@ -663,7 +661,7 @@ public class BaseUnit
         var range = actionDefVariation.range;
         if (dist <= range)
         {
-            if (actionDef.abilityType == AbilityType.increaseMoveSpeed)
+            if (actionDefVariation.abilityType == AbilityType.increaseMoveSpeed)
             {
                 Debug.LogWarning("Not implemented turbo yet");
                 var target = BoardGame.Instance.GetUnitAt(x, y);
@@ -673,7 +671,7 @@ public class BaseUnit
                 {
                     var amountToIncrease = this.stats.damage;
                     target.increaseSpeed(amountToIncrease);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(x, y, target);
+                    StaticInstance<BoardGame>.Instance.playEffectYellow(x, y);
                     actionDef.playActionAudioClip();
                     yield return null;
                     actionResult = 1;
@@ -698,7 +696,7 @@ public class BaseUnit
                     {
                         yield return new WaitForSeconds(0.75f);
                         var f = this.GetHead();
-                        StaticInstance<BoardGame>.Instance.playEffectDamage(f.x, f.y, target);
+                        StaticInstance<BoardGame>.Instance.playEffectDamage(f.x, f.y, this);
                         yield return StaticInstance<BoardGame>.Instance.StartCoroutine(DealDamageAnimated(actionDefVariation.selfDamage));
                     }
                     actionResult = 1;
@@ -1002,6 +1000,12 @@ public class BaseUnit
             Debug.Log("  closest dist is " + minimumDist.ToString());
         }
 
+        // With no enemy left there is nothing to move toward, so the unit stays where it is.
+        if (enemy == null)
+        {
+            callback(target);
+            yield break;
+        }
         Link enemyTarget = enemy.GetHead();
         // When the setting is on, the trap check uses legal moves, where the unit's own tiles
         // count as free. When it is off, any unit at all, this one included, blocks. Either way a
@@ -1137,13 +1141,12 @@ public class BaseUnit
 
 
         Cellz forced_best_pos = null;
-        // With no moves, a unit with speed 0 stays on its head tile. One with speed above 0 gets
-        // no choice here and only logs an error.
+        // With no moves, a unit stays on its head tile, whatever its speed.
         if (myMoves == 0)
         {
             if (stats.speed > 0)//self fix should allow us to more by our speed
             {
-                forced_best_pos = null;
+                forced_best_pos = new Cellz { dmg = dmg, dist = minimumDist, pos = GetHead() };
             }
             else
             {
@@ -1316,7 +1319,7 @@ public class BaseUnit
         int w = StaticInstance<BoardGame>.Instance.getWidth();
         int h = StaticInstance<BoardGame>.Instance.getHeight();
         int can = 0;
-        if (posOnBoard.x > 1 && null != StaticInstance<BoardGame>.Instance.GetTileAt(posOnBoard.x - 1, posOnBoard.y))
+        if (posOnBoard.x > 0 && null != StaticInstance<BoardGame>.Instance.GetTileAt(posOnBoard.x - 1, posOnBoard.y))
         {
 
             BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt(posOnBoard.x - 1, posOnBoard.y);
@@ -1344,7 +1347,7 @@ public class BaseUnit
                 can = 1;
             }
         }
-        if (posOnBoard.y > 1 && null != StaticInstance<BoardGame>.Instance.GetTileAt(posOnBoard.x, posOnBoard.y - 1))
+        if (posOnBoard.y > 0 && null != StaticInstance<BoardGame>.Instance.GetTileAt(posOnBoard.x, posOnBoard.y - 1))
         {
             BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt(posOnBoard.x, posOnBoard.y - 1);
             if (enemy != null && !enemy.isAllyOf(this))

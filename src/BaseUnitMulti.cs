@@ -18,8 +18,8 @@ public class BaseUnitMulti: BaseUnit
     }
     public override string GetActionText(int num)
     {
-        // Numbers above the ability count use the base unit's text.
-        if (num > unitType.abilities.Count)
+        // Numbers past the ability list use the base unit's text.
+        if (num >= unitType.abilities.Count)
             return base.GetActionText(num);
         ActionDefInstance information = GetActionDefInstance(num);
         ActionDefSO actionDef = GetActionDef(num);
@@ -39,7 +39,7 @@ public class BaseUnitMulti: BaseUnit
     }
     public override ActionDefSO GetActionDef(int num)
     {
-        if (num > unitType.abilities.Count)
+        if (num >= unitType.abilities.Count)
             return GetDefaultActionDef();
         if (unitType.abilities[num].actionDefinition != null)
             return unitType.abilities[num].actionDefinition;

@@ -13,6 +13,7 @@ public class BaseUnitSO : ScriptableObject
     public Color32 mainColor;
     public Color32 secondColor;
 
+    [field: SerializeField]
     public Texture2D HeadTexture { get; set; }
     public string FlavorText;
     public string FlavorTextAlternate;
@@ -21,7 +22,7 @@ public class BaseUnitSO : ScriptableObject
     public Definition definition;
     public void OnValidate()
     {
-        // HeadTexture is an auto-property that Unity does not serialize. Both colors are
+        // HeadTexture's backing field is serialized, so it survives a reload. Both colors are
         // re-sampled only when the texture reference changes, so hand-edited colors survive until
         // then.
         if (HeadTexture != _headTexture)

@@ -28,14 +28,14 @@ public class Bitman : BaseUnit
         if (dist <= range)
         {
             Tile tile = StaticInstance<BoardGame>.Instance.GetTileAt(x, y);
-            BaseUnit unitAtClicked = StaticInstance<BoardGame>.Instance.GetUnitAt(x, y);
+            BaseUnit unitAtClicked = tile == null ? null : tile.unitRef;
             if (tile == null)
             {
                 Debug.LogError("null tile clicked!");
             }
 
-            // An occupied cell is never altered; this reports 0.
-            if (unitAtClicked != null)
+            // An occupied or missing cell is never altered; this reports 0.
+            if (unitAtClicked != null || tile == null)
             {
                 hitResult = 0;
 

@@ -940,7 +940,10 @@ public class BoardGame : Singleton<BoardGame> {
 
     private void AddUnitToPlayer(int playerId, BaseUnit unit)
     {
-        players[playerId].AddUnit(unit);
+        // A unit whose definition was not found is not created, and is left out.
+        if (unit != null) {
+            players[playerId].AddUnit(unit);
+        }
     }
 
     private void AddUnitToPlayer(PlayerObj playerObj, BaseUnit unit)
@@ -1076,6 +1079,7 @@ public class BoardGame : Singleton<BoardGame> {
                 SetCurrentInteractionMode(interactionMode.None);
 
                 if (!_activeUnit.CanDoAction(_activeUnit.selectedAction)) {
+                    AdvanceState();
                     break;
                 }
                 StartCoroutine(DoActionAnimated(x, y));

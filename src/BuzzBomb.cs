@@ -60,7 +60,7 @@ public class BuzzBomb : BaseUnit
                 if (selectedAction == 1)
                 {
                     yield return new WaitForSeconds(0.5f);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(GetHead().x, GetHead().y, targetUnit);
+                    StaticInstance<BoardGame>.Instance.playEffectDamage(GetHead().x, GetHead().y, this);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(DealDamageAnimated(size));
                 }
             }

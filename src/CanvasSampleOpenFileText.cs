@@ -63,5 +63,6 @@ public class CanvasSampleOpenFileText : MonoBehaviour, IPointerDownHandler
         // asynchronously.
         yield return loader.SendWebRequest();
         output.text = loader.downloadHandler.text;
+        loader.Dispose();
     }
 }

@@ -56,7 +56,7 @@ public class ClogSO: ActionDefSO
                     // A one-second pause lets the slow effect be seen before the self-damage
                     // effect starts.
                     yield return new WaitForSeconds(1);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, target);
+                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, self);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(self.DealDamageAnimated(actionInst.selfDamage));
                 }
             }

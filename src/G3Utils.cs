@@ -198,8 +198,9 @@ public static class G3Utils
                 File.WriteAllBytes(filePath + "." + fileFormat, encodedData.ToArray());
 		        encodedData.Dispose();
 	        }
-            // Disposed on both the success and the error path.
+            // Disposed and released on both the success and the error path.
             narray.Dispose();
+            RenderTexture.ReleaseTemporary(resizeRT);
             done?.Invoke(!request.hasError);
         });
         

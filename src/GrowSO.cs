@@ -59,7 +59,7 @@ public class GrowSO : ActionDefSO
                 if (actionInst.selfDamage > 0)
                 {
                     yield return new WaitForSeconds(.75f);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, target);
+                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, self);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(self.DealDamageAnimated(actionInst.selfDamage));
                 }
             }

@@ -32,9 +32,8 @@ public class HackerTextScript : MonoBehaviour
 
    char GetRandomChar()
    {
-      // Random.Range with ints excludes the upper bound, so this yields 'a' through 'y'; 'z' never
-      // appears.
-      char c = (char)('a' + UnityEngine.Random.Range(0, 25));
+      // Random.Range with ints excludes the upper bound, so this yields 'a' through 'z'.
+      char c = (char)('a' + UnityEngine.Random.Range(0, 26));
       return c;
    }
 }

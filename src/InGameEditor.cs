@@ -496,6 +496,7 @@ public class InGameEditor : Singleton<InGameEditor> {
         Tile tt = StaticInstance<BoardGame>.Instance.GetTileAt(t);
         if (null != StaticInstance<BoardGame>.Instance.GetBoardItemAt(t.x, t.y)) {
             StaticInstance<BoardGame>.Instance.RemoveBoardItemAt(t.x, t.y);
+            StaticInstance<BoardGame>.Instance.RecalcStartingObjectives();
         }
         if (StaticInstance<BoardGame>.Instance.GetUnitAt(t.x, t.y) != null) {
             StaticInstance<BoardGame>.Instance.RemoveUnitFromBoardGame(StaticInstance<BoardGame>.Instance.GetUnitAt(t.x, t.y));

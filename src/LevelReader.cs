@@ -267,8 +267,8 @@ public class LevelReader : Singleton<LevelReader> {
 
     public List<string> GetAllFilenames() {
         DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath + "/");
-        // Only the file names are returned, without the folder.
-        FileInfo[] info = dir.GetFiles("*.JSON");
+        // Only the file names are returned, without the folder. The extension matches in any case.
+        FileInfo[] info = dir.GetFiles("*.JSON", new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive });
         List<string> s = new List<string>();
 
         foreach (FileInfo f in info) {

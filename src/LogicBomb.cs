@@ -53,7 +53,7 @@ public class LogicBomb : BaseUnit
                 {
                     // The pause keeps the self-damage animation apart from the target's.
                     yield return new WaitForSeconds(0.5f);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(GetHead().x, GetHead().y, targetUnit);
+                    StaticInstance<BoardGame>.Instance.playEffectDamage(GetHead().x, GetHead().y, this);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(DealDamageAnimated(size));
                 }
             }

@@ -121,6 +121,8 @@ public class NetMapManager : Singleton<NetMapManager>
 
     private string _activeCampaignIdentifier = "Default";
     private Dictionary<string, NodeConfigData> _nodeOverrides = null;
+    // Puts a node's scene values back, so that a campaign's overrides start from them
+    private Dictionary<NetMapNodeScript, System.Action> _restoreSceneValues = new Dictionary<NetMapNodeScript, System.Action>();
 
     //map camera
     Vector3 mouseCurrentPos;
@@ -210,14 +212,13 @@ public class NetMapManager : Singleton<NetMapManager>
         float horizontalSize = orthoSize * _camera.aspect;
 
         // Shrinks the sprite bounds inward by the camera's half-extents so the view edge never
-        // leaves the map. The max corner is built from extents, not max, so it matches max only
-        // when the sprite is centred on the origin.
+        // leaves the map.
         bounds.SetMinMax(
             new Vector3(
                 bounds.min.x + horizontalSize,
                 bounds.min.y + verticalSize
             ),
-            new Vector3(bounds.extents.x - horizontalSize, bounds.extents.y - verticalSize, 0)
+            new Vector3(bounds.max.x - horizontalSize, bounds.max.y - verticalSize, 0)
         );
 
         // Z is passed through unchanged, so callers keep the camera's depth.
@@ -750,6 +751,22 @@ public class NetMapManager : Singleton<NetMapManager>
         NetMapNodeScript[] nodesInScene = FindObjectsOfType<NetMapNodeScript>(true);
         _allNodes.Clear(); // Clear previous list first
         _allNodes.AddRange(nodesInScene);
+
+        // A node's scene values are kept the first time it is found, before any campaign
+        // overrides them, and are put back each later time.
+        foreach (var node in _allNodes)
+        {
+            if (_restoreSceneValues.TryGetValue(node, out System.Action restore))
+            {
+                restore();
+                node.SetBillboardText();
+                continue;
+            }
+            var v = (node.levelDisplayName, node.securityLevel, node.subtitle, node.description, node.reward, node.nodeType,
+                node.duringBattleConvo, node.isMasterShop, node.company, node.levelJSONTextAsset, node.creditCount, node.shopItems);
+            _restoreSceneValues[node] = () => (node.levelDisplayName, node.securityLevel, node.subtitle, node.description, node.reward, node.nodeType,
+                node.duringBattleConvo, node.isMasterShop, node.company, node.levelJSONTextAsset, node.creditCount, node.shopItems) = v;
+        }
 
         // Populate the dictionary for lookups by levelName
          _nodesDict = _allNodes
@@ -1786,7 +1803,7 @@ public class NetMapManager : Singleton<NetMapManager>
         Debug.Log($"Loaded {_nodeOverrides.Count} individual node configs from {nodeConfigFolder}");
     }
 
-    // Clear campaign overrides (keep nodes from original scene/prefabs)
+    // Clear campaign overrides (nodes go back to the original scene/prefabs on the next load)
     public void ClearCampaignOverrides()
     {
         _activeCampaignIdentifier = "Default";

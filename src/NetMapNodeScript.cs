@@ -195,7 +195,7 @@ public class NetMapNodeScript : MonoBehaviour, IEquatable<NetMapNodeScript>
 
    Transform getParentTransform( )
    {
-      return GetComponentInParent<Transform>();
+      return transform.parent;
    }
 
    Renderer[] getRenderer()
@@ -213,7 +213,8 @@ public class NetMapNodeScript : MonoBehaviour, IEquatable<NetMapNodeScript>
       // Empty conversation name means no battle-start dialogue.
       if (duringBattleConvo != string.Empty)
       {
-         DialogueSystemTrigger convo = new DialogueSystemTrigger() { conversation = duringBattleConvo };
+         DialogueSystemTrigger convo = new GameObject(duringBattleConvo).AddComponent<DialogueSystemTrigger>();
+         convo.conversation = duringBattleConvo;
          convo.TryStart(StaticInstance<TopLevelGameManager>.Instance.GetPlayerActor());
       }
    }
@@ -335,7 +336,12 @@ public class NetMapNodeScript : MonoBehaviour, IEquatable<NetMapNodeScript>
          {
             StaticInstance<NetMapManager>.Instance.OnClickNode(this, getParentTransform());
             SetColor(Color.cyan);
-            // Clearing isHovered here means a later Unhover will not undo the hover lift.
+            // A node without a viz script drops its hover lift first, so clearing isHovered
+            // leaves nothing for a later Unhover to undo.
+            if (_nodeVizScript == null)
+            {
+               Unhover();
+            }
             isHovered = false;
             if (_nodeVizScript != null)
             {
@@ -369,6 +375,7 @@ public class NetMapNodeScript : MonoBehaviour, IEquatable<NetMapNodeScript>
       foreach (var meshRenderer in renderers)
       {
          meshRenderer.sharedMaterial = m;
+         meshRenderer.material.color = c;
       }
    }
 

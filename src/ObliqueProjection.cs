@@ -10,6 +10,10 @@ public class ObliqueProjection : MonoBehaviour {
     public float zOffset;
     public Camera camera;
     
+    void Awake() {
+        // Falls back to the required Camera before OnEnable first uses the field.
+        if (camera == null) camera = gameObject.GetComponent<Camera>();
+    }
 
     public void Apply() {
         // Falls back to the required Camera when the field is unassigned.

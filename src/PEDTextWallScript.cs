@@ -204,11 +204,10 @@ public class PEDTextWallScript : MonoBehaviour
                     csvstring = "";
                     elem.GetComponentInChildren<PEDElemScript>().text.gameObject.SetActive(false);
                     elem.GetComponentInChildren<PEDElemScript>().dash.gameObject.SetActive(true);
-                    // isDashed is false when the dash is shown and true when text is shown.
-                    elem.GetComponentInChildren<PEDElemScript>().isDashed = false;
+                    elem.GetComponentInChildren<PEDElemScript>().isDashed = true;
                 } else {
                     PEDElemScript findingElem = elem.GetComponentInChildren<PEDElemScript>();
-                    findingElem.isDashed = true;
+                    findingElem.isDashed = false;
                     findingElem.text.gameObject.SetActive(true);
                     findingElem.dash.gameObject.SetActive(false);
                     findingElem.text.text = csvstring;

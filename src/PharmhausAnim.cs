@@ -18,6 +18,9 @@ public class PharmhausAnim : MonoBehaviour
             // Each Petri grows in from 3.5 times its size and moves in from a fixed offset, back
             // to its original transform.
             Component colorSet = p as Component;
+            // A Petri still tweening keeps its run, so its mid-tween transform is not taken as
+            // the target.
+            if (LeanTween.isTweening(colorSet.gameObject)) continue;
             float time = Random.Range(1.3f, 1.6f);
 
             // scale

@@ -50,7 +50,7 @@ public class RushSO: ActionDefSO
                     // The pause lets the boost effect be seen before the self-damage effect
                     // starts.
                     yield return new WaitForSeconds(.75f);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, target);
+                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, self);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(self.DealDamageAnimated(actionInst.selfDamage));
                 }
             }

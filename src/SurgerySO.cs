@@ -46,7 +46,7 @@ public class SurgerySO: ActionDefSO
                     // The pause lets the effect be seen before self-damage starts, and self-damage
                     // comes only after a hit.
                     yield return new WaitForSeconds(.75f);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, target);
+                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, self);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(self.DealDamageAnimated(actionInst.selfDamage));
                 }
             }

@@ -238,7 +238,7 @@ public class Tile : MonoBehaviour, IPointerClickHandler
             c.GetComponent<SpriteRenderer>().color = unitRef.unitType.mainColor;
             // Index 1 is the first child renderer after the connector's own, so each connector
             // needs at least one child sprite.
-            c.GetComponentsInChildren<SpriteRenderer>()[1].color = unitRef.unitType.secondColor;
+            c.GetComponentsInChildren<SpriteRenderer>(true)[1].color = unitRef.unitType.secondColor;
             c.SetActive(true);
         }
     }

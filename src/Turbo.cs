@@ -33,7 +33,7 @@ public class Turbo : BaseUnit
                 // For example, damage 2 gives +2 speed, and a Sovereign ally gets +4.
                 int damage = stats.damage;
                 unitAtClicked.increaseSpeed(damage);
-                StaticInstance<BoardGame>.Instance.playEffectDamage(x, y, unitAtClicked);
+                StaticInstance<BoardGame>.Instance.playEffectYellow(x, y);
                 actionDef.playActionAudioClip();
                 yield return null;
                 hitResult = 1;

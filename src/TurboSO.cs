@@ -49,7 +49,7 @@ public class TurboSO: ActionDefSO
                 {
                     // The pause lets the boost effect be seen before self-damage starts.
                     yield return new WaitForSeconds(.75f);
-                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, target);
+                    StaticInstance<BoardGame>.Instance.playEffectDamage(self.GetHead().x, self.GetHead().y, self);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(self.DealDamageAnimated(actionInst.selfDamage));
                 }
             }

@@ -122,7 +122,7 @@ public static class UnitFactory
         // Faction is passed as the player id as well.
         BaseUnit newUnit = CreateUnit(su.faction, su.faction, baseUnitSO);
 
-        newUnit.InitLinksFromList(su.links);
+        newUnit?.InitLinksFromList(su.links);
         return newUnit;
     }
 }

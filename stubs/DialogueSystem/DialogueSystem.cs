@@ -26,7 +26,8 @@ namespace PixelCrushers.DialogueSystem
         {
             if (string.IsNullOrEmpty(conversation) || actor == null) return;
             started.Add(conversation);
-            actor.gameObject.SendMessage("OnConversationStart", actor);
+            // The trigger is the other participant.
+            actor.gameObject.SendMessage("OnConversationStart", transform);
             var runner = actor.GetComponent<MonoBehaviour>();
             if (runner != null) runner.StartCoroutine(End(actor, conversationActions));
         }

@@ -101,5 +101,6 @@ public static class LeanTween
     });
     public static LTDescr value(GameObject go, Action<float> callOnUpdate, float from, float to, float time) =>
         Add(go, time, () => t => callOnUpdate(t >= 1 ? to : from + (to - from) * t));
+    public static bool isTweening(GameObject go) => tweens.Exists(t => t.target == go);
     public static LTSeq sequence(bool initSequence = true) => new LTSeq();
 }

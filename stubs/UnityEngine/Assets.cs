@@ -53,6 +53,7 @@ namespace UnityEngine
         public Experimental.Rendering.GraphicsFormat graphicsFormat => Experimental.Rendering.GraphicsFormat.R8G8B8A8_UNorm;
         public RenderTexture(int width, int height) { this.width = width; this.height = height; }
         public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height);
+        public static void ReleaseTemporary(RenderTexture temp) => temp.pixels = null;
     }
 
     public class Sprite : Object

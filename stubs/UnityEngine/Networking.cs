@@ -12,13 +12,14 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly string url;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public string error { get; private set; }
         UnityWebRequest(string url) { this.url = url; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
