@@ -279,6 +279,18 @@ public class TurnTests {
             Engine.Run(600);
             Assert.Equal(fix ? new Vector2Int(11, 8) : new Vector2Int(10, 8), (Vector2Int)sentinel.GetHead());
         }
+        // still hemmed in, and then with no program left to chase, the unit picks its own head
+        var game = Game.Get<BoardGame>();
+        var trapped = game.GetUnitAt(10, 8);
+        foreach (var last in new[] { false, true }) {
+            if (last) game.RemoveUnitFromBoardGame(game.GetUnitAt(3, 5));
+            trapped.movesRemaining = trapped.stats.speed;
+            Link picked = null;
+            game.StartCoroutine(trapped.PickGLPath(l => picked = l));
+            Engine.Run(60);
+            Assert.Equal(new Vector2Int(10, 8), (Vector2Int)picked);
+        }
+        Game.NoExceptions();
     }
 
     [Fact]

@@ -149,6 +149,15 @@ public class NetMapTests {
         map.OnClickNodeCancel();
         Assert.False(popup.gameObject.activeSelf);
         Assert.True(map.IsInteractable());
+
+        // a node without a viz script drops its hover lift when clicked
+        var level1 = map.GetNodeByName("level1");
+        typeof(NetMapNodeScript).GetField("_nodeVizScript", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(level1, null);
+        var at = level1.transform.position;
+        level1.gameObject.SendMessage("OnMouseEnter");
+        Game.ClickNode(level1);
+        level1.gameObject.SendMessage("OnMouseExit");
+        Assert.Equal(at, level1.transform.position);
         Game.NoExceptions();
     }
 
@@ -406,6 +415,8 @@ public class CampaignModTests {
         Assert.Equal("Default", map.GetActiveCampaignIdentifier());
         map.ChangeCampaign("Unknown");
         Assert.True(System.IO.Directory.Exists(System.IO.Path.Combine(Campaigns, "Unknown")));
+        // a campaign without overrides leaves the nodes as the scene holds them
+        Assert.Equal((2, NodeType.Battle), (map.GetNodeByName("level2").securityLevel, map.GetNodeByName("level2").nodeType));
         Game.NoExceptions();
     }
 }

@@ -66,6 +66,7 @@ public class EditorTests {
         editor.GetLevelNameInput().text = "mine";
         editor.OnClickSaveLevelWithName();
         Assert.True(File.Exists(Path.Combine(Game.DataDir, "mine.json")));
+        Assert.Contains("mine.json", Game.Get<LevelReader>().GetAllFilenames());
         board.GenerateNewMap(4, 4);
         Assert.Equal(6, board.getWidth());
         editor.GetLevelNameInput().text = "";

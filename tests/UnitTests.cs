@@ -141,5 +141,8 @@ public class UnitTests {
         Assert.Equal(4, Act("Dasher", "Seeker", 0, action: 1).stats.speed);
         // ClogSO's Hang sets the rate to its damage
         Assert.Equal(2, Act("Slingshot", "Sentinel", action: 1).stats.speed);
+        // past the ability list, the default attack
+        var slingshot = Arm("Slingshot");
+        Assert.Equal((slingshot.GetDefaultActionDef(), "Deletes 2 sectors from target"), (slingshot.GetActionDef(2), slingshot.GetActionText(2)));
     }
 }

@@ -201,6 +201,8 @@ public class EffectTests {
         Assert.Equal(0.5f, oblique.camera.projectionMatrix[0, 2]);
         oblique.enabled = false;
         Assert.Equal(0f, oblique.camera.projectionMatrix[1, 2]);
+        // with no camera set, the one beside it is used
+        Assert.Equal(0.5f, new GameObject("Oblique").AddComponent<ObliqueProjection>().camera.projectionMatrix[0, 2]);
         Game.NoExceptions();
     }
 
