@@ -350,7 +350,7 @@ public class BaseUnit
 
     public bool IsValidMove(Vector2Int v)
     {
-        return IsValidMove((Vector2Int)GetHead(), v);
+        return IsValidMove(GetHead(), v);
     }
 
     /// <summary>
@@ -1137,7 +1137,7 @@ public class BaseUnit
         // Attack cells are ranked by damage left on the enemy first, with distance as a small
         // tiebreak. For example, dmg 2 at dist 3 scores 2.03, which beats dmg 3 at dist 0 with
         // 3.00.
-        var sortedCellsDmg = (from a in cellsDmg orderby (float)a.dmg + 0.01f * (a.dist) select a);
+        var sortedCellsDmg = (from a in cellsDmg orderby a.dmg + 0.01f * (a.dist) select a);
 
 
         Cellz forced_best_pos = null;
@@ -1293,11 +1293,11 @@ public class BaseUnit
                     Vector2Int.down
                     })
         {
-            Vector2Int ab = (Vector2Int)posOnBoard + vector;
+            Vector2Int ab = posOnBoard + vector;
             if (ab.x < 0 || ab.y < 0 || ab.x >= w || ab.y >= h) { continue; }
-            if (null != StaticInstance<BoardGame>.Instance.GetTileAt((Vector2Int)posOnBoard + vector))
+            if (null != StaticInstance<BoardGame>.Instance.GetTileAt(posOnBoard + vector))
             {
-                BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt((Vector2Int)posOnBoard + vector);
+                BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt(posOnBoard + vector);
                 if (enemy != null && !enemy.isAllyOf(this))
                 {
                     testDmg = enemy.size - force;
@@ -1511,7 +1511,7 @@ public class BaseUnit
                 Vector2Int.left, Vector2Int.right, Vector2Int.down, Vector2Int.up
             })
             {
-                Vector2Int next = (Vector2Int)this.GetHead() + dir;
+                Vector2Int next = this.GetHead() + dir;
                 BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt(next);
                 if (enemy != null && !enemy.isAllyOf(this) && enemy.size < minSize)
                 {
@@ -1819,10 +1819,10 @@ public class BaseUnit
         {
             foreach (var dir in G3Utils.Cardinals)
             {
-                Tile xx = StaticInstance<BoardGame>.Instance.GetTileAt((Vector2Int)currlink + dir);
+                Tile xx = StaticInstance<BoardGame>.Instance.GetTileAt(currlink + dir);
                 if (xx != null && xx.IsOpenTerrain())
                 {
-                    Vector2Int slot = ((Vector2Int)currlink + dir);
+                    Vector2Int slot = currlink + dir;
                     if (!retDict.ContainsKey(slot))
                     {
                         retDict.Add(slot, new Link(slot));
@@ -1972,11 +1972,11 @@ public class BaseUnit
             pickDirection = Vector2Int.down;
         }
 
-        if (!IsValidMove(((Vector2Int)GetHead()) + pickDirection))
+        if (!IsValidMove(GetHead() + pickDirection))
         {
             PerformNullMove();
         }
-        TryDoMove(((Vector2Int)GetHead()) + pickDirection);
+        TryDoMove(GetHead() + pickDirection);
     }
 
     int DistToNearestEnemy()
@@ -2011,9 +2011,9 @@ public class BaseUnit
         int max = Math.Abs(diffx) > Math.Abs(diffy) ? diffx : diffy;
         if (max == diffx) { preferredMove.x = Math.Sign(diffx); } else { preferredMove.y = Math.Sign(diffy); }
         BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt(target);
-        if (DistToUnit((Vector2Int)GetHead(), enemy) > 1 && IsValidMove((Vector2Int)GetHead() + preferredMove))
+        if (DistToUnit(GetHead(), enemy) > 1 && IsValidMove(GetHead() + preferredMove))
         {
-            return new Link((Vector2Int)GetHead() + preferredMove);
+            return new Link(GetHead() + preferredMove);
         }
 
         //if cant try another way
@@ -2022,15 +2022,15 @@ public class BaseUnit
         {
             Debug.LogError("No enemy at target link");
         }
-        CardinalsSorted.Sort((a, b) => DistToUnit((Vector2Int)GetHead() + a, enemy) - DistToUnit((Vector2Int)GetHead() + b, enemy)); //sort in closest direction to enemy
+        CardinalsSorted.Sort((a, b) => DistToUnit(GetHead() + a, enemy) - DistToUnit(GetHead() + b, enemy)); //sort in closest direction to enemy
         foreach (Vector2Int v in CardinalsSorted)
         {
             var currDist = DistToUnit(GetHead(), enemy);
-            var newDist = DistToUnit((Vector2Int)GetHead() + v, enemy);
-            if (newDist <= currDist && IsValidMove((Vector2Int)GetHead() + v))
+            var newDist = DistToUnit(GetHead() + v, enemy);
+            if (newDist <= currDist && IsValidMove(GetHead() + v))
             {
 
-                return new Link((Vector2Int)GetHead() + v);
+                return new Link(GetHead() + v);
             }
         }
         return null;
@@ -2058,15 +2058,15 @@ public class BaseUnit
         }
 
         BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt(target);
-        int distToTarget = DistToUnit((Vector2Int)GetHead(), enemy);
+        int distToTarget = DistToUnit(GetHead(), enemy);
         if (distToTarget > 1)
         {
             //we are PATHABLE GUARENTEED
 
             //added no self so that we do not consider ourselves as a destination for the a star
             //makes paths better choice when containing multiple enemies
-            LinkedList<AStarNode> path2 = AStarPathNoSelf(enemy, (Vector2Int)GetHead());
-            LinkedList<AStarNode> path = AStar(target, (Vector2Int)GetHead());
+            LinkedList<AStarNode> path2 = AStarPathNoSelf(enemy, GetHead());
+            LinkedList<AStarNode> path = AStar(target, GetHead());
 
             if (path == null)
             {
@@ -2097,7 +2097,7 @@ public class BaseUnit
             }
             CardinalsSorted.Sort((a, b) =>
             {
-                var x = DistToUnit((Vector2Int)GetHead() + a, enemy) - DistToUnit((Vector2Int)GetHead() + b, enemy);
+                var x = DistToUnit(GetHead() + a, enemy) - DistToUnit(GetHead() + b, enemy);
                 return x;
             }); //sort in closest direction to enemy
             int currDist = DistToUnit(GetHead(), enemy);
@@ -2113,10 +2113,10 @@ public class BaseUnit
                 {
                     if (IsValidMove(GetHead() + v))
                     {
-                        LinkedList<AStarNode> path2 = AStarPathNoSelf(enemy, (Vector2Int)GetHead() + v);
+                        LinkedList<AStarNode> path2 = AStarPathNoSelf(enemy, GetHead() + v);
                         if (path2 != null && path2.Count == 2)
                         {
-                            paths.Add((Vector2Int)GetHead() + v);
+                            paths.Add(GetHead() + v);
                         }
                     }
                 }
@@ -2129,11 +2129,11 @@ public class BaseUnit
             foreach (Vector2Int v in CardinalsSorted)
             {
                 currDist = DistToUnit(GetHead(), enemy);
-                var newDist = DistToUnit((Vector2Int)GetHead() + v, enemy);
+                var newDist = DistToUnit(GetHead() + v, enemy);
 
-                if (newDist <= currDist && IsValidMove((Vector2Int)GetHead() + v))
+                if (newDist <= currDist && IsValidMove(GetHead() + v))
                 {
-                    return new Link((Vector2Int)GetHead() + v);
+                    return new Link(GetHead() + v);
                 }
             }
             return null;
@@ -2157,11 +2157,11 @@ public class BaseUnit
         }
         Link target = enemyLinks[0];
         BaseUnit enemy = StaticInstance<BoardGame>.Instance.GetUnitAt(target);
-        int distToTarget = DistToUnit((Vector2Int)GetHead(), enemy);
+        int distToTarget = DistToUnit(GetHead(), enemy);
         if (distToTarget > 1)
         {
             //we are PATHABLE GUARENTEED
-            LinkedList<AStarNode> path = AStar(target, (Vector2Int)GetHead());
+            LinkedList<AStarNode> path = AStar(target, GetHead());
             if (path == null)
             {
                 Debug.LogWarning("Impassable");
@@ -2185,14 +2185,14 @@ public class BaseUnit
             {
                 Debug.LogError("No enemy at target link");
             }
-            CardinalsSorted.Sort((a, b) => DistToUnit((Vector2Int)GetHead() + a, enemy) - DistToUnit((Vector2Int)GetHead() + b, enemy)); //sort in closest direction to enemy
+            CardinalsSorted.Sort((a, b) => DistToUnit(GetHead() + a, enemy) - DistToUnit(GetHead() + b, enemy)); //sort in closest direction to enemy
             foreach (Vector2Int v in CardinalsSorted)
             {
                 var currDist = DistToUnit(GetHead(), enemy);
-                var newDist = DistToUnit((Vector2Int)GetHead() + v, enemy);
-                if (newDist <= currDist && IsValidMove((Vector2Int)GetHead() + v))
+                var newDist = DistToUnit(GetHead() + v, enemy);
+                if (newDist <= currDist && IsValidMove(GetHead() + v))
                 {
-                    TryDoMove(((Vector2Int)GetHead()) + v);
+                    TryDoMove(GetHead() + v);
                     return;
                 }
             }
@@ -2235,14 +2235,14 @@ public class BaseUnit
             return Vector2Int.zero;
         }
 
-        Vector2Int best = (Vector2Int)links[0];
+        Vector2Int best = links[0];
         var minDist = Dist(links[0], pos);
         foreach (Link l in links)
         {
             int curDist = Dist(l, pos);
             if (curDist < minDist)
             {
-                best = (Vector2Int)l;
+                best = l;
                 minDist = curDist;
             }
         }

@@ -1026,7 +1026,7 @@ public class BoardGame : Singleton<BoardGame> {
             }
             // The cast uses the head position as the starting point, and the direction key offset
             // is added to it.
-            Vector2Int moveToHere = (Vector2Int)_activeUnit.GetHead();
+            Vector2Int moveToHere = _activeUnit.GetHead();
             if (_activeUnit.IsValidMove(moveToHere + dirKeys)) {
                 _activeUnit.TryDoMove(moveToHere + dirKeys);
                 AdvanceState();
@@ -1486,7 +1486,7 @@ public class BoardGame : Singleton<BoardGame> {
                     _activeUnit.ShowMovementHighlights();
                     yield return new WaitForSeconds(.25f);
                     _activeUnit.ClearFriendlySprites();
-                    _activeUnit.TryDoMove((Vector2Int)to);
+                    _activeUnit.TryDoMove(to);
                     yield return new WaitForEndOfFrame();
                 }
             }

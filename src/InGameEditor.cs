@@ -203,8 +203,8 @@ public class InGameEditor : Singleton<InGameEditor> {
         if (lines) {
             int w = StaticInstance<BoardGame>.Instance.getWidth();
             int h = StaticInstance<BoardGame>.Instance.getHeight();
-            float centerX = (float)w / 2f - .5f;
-            float centerY = (float)h / 2f - .5f;
+            float centerX = w / 2f - .5f;
+            float centerY = h / 2f - .5f;
             _lineVert.transform.position = new Vector3(centerX, centerY, 2f);
             _lineHorz.transform.position = new Vector3(centerX, centerY, 2f);
         }

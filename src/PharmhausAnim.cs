@@ -17,7 +17,7 @@ public class PharmhausAnim : MonoBehaviour
         foreach (Petri p in GetComponentsInChildren<Petri>()) {
             // Each Petri grows in from 3.5 times its size and moves in from a fixed offset, back
             // to its original transform.
-            Component colorSet = p as Component;
+            Component colorSet = p;
             // A Petri still tweening keeps its run, so its mid-tween transform is not taken as
             // the target.
             if (LeanTween.isTweening(colorSet.gameObject)) continue;
