@@ -99,7 +99,6 @@ public class ActionDefSO: ScriptableObject
                 def.playActionAudioClip();
                 // Waits for the target's damage animation before any self-damage starts.
                 yield return StaticInstance<BoardGame>.Instance.StartCoroutine(target.DealDamageAnimated(dmg));
-                bool dead = target.isDead == true;
                 
                 // Self-damage is paid only on a hit.
                 if (actionInst.selfDamage > 0) 

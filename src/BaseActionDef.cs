@@ -52,7 +52,6 @@ public class ActionDef
                 def.playActionAudioClip();
                 // Waits for the damage animation to finish before the result is reported.
                 yield return StaticInstance<BoardGame>.Instance.StartCoroutine(target.DealDamageAnimated(dmg));
-                bool dead = target.isDead == true;
 
                 hitResult = 1; // success
 			}

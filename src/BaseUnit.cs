@@ -117,8 +117,6 @@ public class BaseUnit
 
     public Color32 GetPrimaryColor()
     {
-        int m = (stats.speed);
-        int def = unitType.definition.speed;
         return unitType.mainColor;
     }
 
@@ -609,11 +607,6 @@ public class BaseUnit
             s.damage = 0;
         }
         stats = s;
-        foreach (var x in this.unitType.abilities)
-        {
-            if (x.actionDefinition == null) { continue; }
-            var tt = x.actionDefinition.abilityType;
-        }
     }
 
     public virtual void increaseRange(int incAmount)
@@ -899,7 +892,7 @@ public class BaseUnit
     /// </summary>
     public List<Link> BodyTraverse()
     {
-        return BodyTraverse(out var jk, out var kj, out var jkj);
+        return BodyTraverse(out _, out _, out _);
     }
 
     /// <summary>
@@ -1240,8 +1233,6 @@ public class BaseUnit
     public List<Link> TargetRangeFindPathForAgent(Link pos)
     {
         List<Link> toReturn = new List<Link>();
-        var x = this.movesRemaining;
-
         return toReturn;
     }
 
@@ -1251,7 +1242,6 @@ public class BaseUnit
     /// </summary>
     public Link RangeToMapGL(Link pos)
     {
-        int size = StaticInstance<BoardGame>.Instance.getWidth() / 2; //will we ever have a non square board?
         var delta = this.stats.range + this.stats.speed;
         var target = StaticInstance<BoardGame>.Instance.GetActiveUnit();
         var xDelta = delta - target.GetHead().x;
@@ -1263,7 +1253,6 @@ public class BaseUnit
 
     public Link MapToRangeGL(Link pos)
     {
-        int size = StaticInstance<BoardGame>.Instance.getWidth() / 2; //will we ever have a non square board?
         var delta = this.stats.range + this.stats.speed;
         var target = StaticInstance<BoardGame>.Instance.GetActiveUnit();
         var xDelta = delta - target.GetHead().x;

@@ -53,7 +53,6 @@ public class BuzzBomb : BaseUnit
                 StaticInstance<BoardGame>.Instance.playEffectDamage(x, y, targetUnit);
                 actionDef.playActionAudioClip();
                 yield return StaticInstance<BoardGame>.Instance.StartCoroutine(targetUnit.DealDamageAnimated(targetDamage));
-                bool isTargetDead = targetUnit.isDead;
                 hitResult = 1;
                 // The self-damage equals the current size. The half-second pause keeps it apart
                 // from the target's damage animation. It runs only after a hit.

@@ -76,7 +76,6 @@ public class Hack : BaseUnit
                 StaticInstance<BoardGame>.Instance.playEffectDamage(x, y, targetUnit);
                 actionDef.playActionAudioClip();
                 yield return StaticInstance<BoardGame>.Instance.StartCoroutine(targetUnit.DealDamageAnimated(targetDamage));
-                bool isTargetDead = targetUnit.isDead;
 
                 hitResult = 1;
             }

@@ -336,8 +336,6 @@ public class InGameEditor : Singleton<InGameEditor> {
                 }
                 break;
             case EditInteraction.PlacingBoardItem:
-                BaseUnit bu = StaticInstance<BoardGame>.Instance.GetTileAt(x, y).GetUnit();
-
                 if (_selectedBoardItemSO.itemType == BoardItem.Erase) {
                     StaticInstance<BoardGame>.Instance.RemoveBoardItemAt(x, y);
                     StaticInstance<SoundManager>.Instance.PlaySound(StaticInstance<SoundManager>.Instance.moveFriendly);
@@ -493,7 +491,6 @@ public class InGameEditor : Singleton<InGameEditor> {
     public void OnClickRemoveContextMenu() {
         ShowContextMenu(false);
         Vector2Int t = _selectedContextMenuTile;
-        Tile tt = StaticInstance<BoardGame>.Instance.GetTileAt(t);
         if (null != StaticInstance<BoardGame>.Instance.GetBoardItemAt(t.x, t.y)) {
             StaticInstance<BoardGame>.Instance.RemoveBoardItemAt(t.x, t.y);
             StaticInstance<BoardGame>.Instance.RecalcStartingObjectives();
@@ -586,7 +583,6 @@ public class InGameEditor : Singleton<InGameEditor> {
 
         _selectedDecorativeTileIndex = index; 
         SetInteractionMode(EditInteraction.PlacingDecorativeTile);
-        Texture2D t = DecorativeTiles[index].texture; 
         Sprite s = DecorativeTiles[index];
         SetCursor(s);
     }
@@ -595,7 +591,6 @@ public class InGameEditor : Singleton<InGameEditor> {
         StaticInstance<SoundManager>.Instance.PlaySound(StaticInstance<SoundManager>.Instance.moveFriendly);
         _selectedBoardItemSO = boardItemSO;
         SetInteractionMode(EditInteraction.PlacingBoardItem);
-        Texture2D t = boardItemSO.sprite.texture;
         Sprite s = boardItemSO.sprite;
         SetCursor(s);
         

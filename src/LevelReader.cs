@@ -85,7 +85,6 @@ public class LevelReader : Singleton<LevelReader> {
     }
 
     void Write() {
-        string ix = GetFilePath();
         string bj = JsonUtility.ToJson(createLevelDataFromBoardGameState(_boardGame));
 
         File.WriteAllText(GetFilePath(), bj);

@@ -45,7 +45,6 @@ public class LogicBomb : BaseUnit
                 StaticInstance<BoardGame>.Instance.playEffectDamage(x, y, targetUnit);
                 actionDef.playActionAudioClip();
                 yield return StaticInstance<BoardGame>.Instance.StartCoroutine(targetUnit.DealDamageAnimated(targetDamage));
-                bool isTargetDead = targetUnit.isDead;
                 hitResult = 1;
                 // Action 0 is the only action, so every hit ends in self-damage. Misses (0 or -1)
                 // leave the unit intact.

@@ -1192,8 +1192,6 @@ public class NetMapManager : Singleton<NetMapManager>
     public void OnRightClickNode(NetMapNodeScript node, Transform transform)
     {
         SelectNode(node, transform);
-
-        var isDevMode = StaticInstance<TopLevelGameManager>.Instance.IsDevModeEnabled();
     }
 
     public void ShowContextMenu(bool show)

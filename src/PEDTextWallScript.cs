@@ -196,12 +196,10 @@ public class PEDTextWallScript : MonoBehaviour
 
             for (int k = 0; k< col.Count; k++) {
                 GameObject elem = col[k];
-                string csvstring = "";
-                csvstring = csvTexts[j][k];
+                string csvstring = csvTexts[j][k];
 
                 // An empty string shows the dash in place of text.
                 if (csvstring == "") {
-                    csvstring = "";
                     elem.GetComponentInChildren<PEDElemScript>().text.gameObject.SetActive(false);
                     elem.GetComponentInChildren<PEDElemScript>().dash.gameObject.SetActive(true);
                     elem.GetComponentInChildren<PEDElemScript>().isDashed = true;

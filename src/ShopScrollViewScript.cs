@@ -105,7 +105,6 @@ public class ShopScrollViewScript : MonoBehaviour
         ClearContents();
         // Shown in the order given; no sorting is done here.
         this.itemsSorted = new List<SerialShopItem>(items);
-        List<BaseUnitSO> ownedUnits = StaticInstance<SaveManager>.Instance.GetCopyOfPlayerInventory();
         
         DisplayShopItems();
     }

@@ -36,7 +36,6 @@ public class Vampyr : BaseUnit
             // the result is 0.
             actionsRemaining--;
             BaseUnit unitAtClicked = StaticInstance<BoardGame>.Instance.GetUnitAt(x, y);
-            Tile tileAtClicked = StaticInstance<BoardGame>.Instance.GetTileAt(x, y);
             if (unitAtClicked != null && unitAtClicked != this)
             {
                 int damage = info.damage;

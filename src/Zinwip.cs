@@ -43,7 +43,6 @@ public class Zinwip : BaseUnit
                     StaticInstance<BoardGame>.Instance.playEffectDamage(x, y, targetUnit);
                     yield return StaticInstance<BoardGame>.Instance.StartCoroutine(targetUnit.DealDamageAnimated(damage));
                 }
-                bool isTargetDead = targetUnit.isDead;
 
                 hitResult = 1;
             }
