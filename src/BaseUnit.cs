@@ -386,14 +386,14 @@ public class BaseUnit
         {
             return false;
         }
-        if (faction != 0)
+        if (faction != BoardGame.PLAYER_ID)
         {
             if (BoardGame.Instance.GetBoardItemAt(to.x, to.y) == BoardGame.Instance._dataObjectiveSO)
             {
                 return false;
             }
         }
-        if (faction != 0)
+        if (faction != BoardGame.PLAYER_ID)
         {
             if (BoardGame.Instance.HasBoardItemAt(to.x, to.y))
             {
@@ -723,7 +723,7 @@ public class BaseUnit
         {
             return false;
         }
-        if (faction == 0)
+        if (faction == BoardGame.PLAYER_ID)
         {
             if (goingToTile.boardItem == BoardGame.Instance._creditSO)
             {
@@ -1725,7 +1725,7 @@ public class BaseUnit
         }
         // A player unit at full length flashes its tail, because the next step onto a new tile
         // will drop it.
-        if (size == stats.maxSize && size > 1 && faction == 0)
+        if (size == stats.maxSize && size > 1 && faction == BoardGame.PLAYER_ID)
         {
             Debug.Log("set tail flashing and size is " + size.ToString());
             setTailFlashing(true);

@@ -508,7 +508,7 @@ public class BoardGame : Singleton<BoardGame> {
 
         // The unit is spawned as player 0. The spot's board item sprite is hidden, but the upload
         // spot entry stays in _boardItems.
-        SpawnUnitAt(0, u, x, y);
+        SpawnUnitAt(PLAYER_ID, u, x, y);
         _uploadSpots[new Vector2Int(x, y)] = true;
 
         GetTileAt(x, y).SetBoardItem(null);
@@ -604,7 +604,7 @@ public class BoardGame : Singleton<BoardGame> {
             return;
         }
 
-        _currentPlayerId = 0;
+        _currentPlayerId = PLAYER_ID;
         
         foreach (Vector2Int uplSpot in _uploadSpots.Keys) {
             GetTileAt(uplSpot.x, uplSpot.y).SetBoardItem(null);

@@ -30,9 +30,9 @@ public class Link
 
     public int getIndex()
     {
-        // The index is unique only for non-negative coordinates with x below 300; (5, 2) gives
+        // The index is unique only for non-negative coordinates with x below MAX_WIDTH; (5, 2) gives
         // 605.
-        return x + 300 * y;
+        return x + BoardGame.MAX_WIDTH * y;
     }
 
     public static implicit operator Vector2Int(Link l)
