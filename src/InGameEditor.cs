@@ -216,21 +216,21 @@ public class InGameEditor : Singleton<InGameEditor> {
     /// The board's editor flag is set before Enable/DisableDevMode, and the event is raised after
     /// them, so subscribers see the finished state.
     /// </summary>
-    public void OnClickToggleDevMode(bool boo) {
-        StaticInstance<BoardGame>.Instance.editorMode = boo;
+    public void OnClickToggleDevMode(bool isOn) {
+        StaticInstance<BoardGame>.Instance.editorMode = isOn;
             
-        if (boo) { EnableDevMode(); }
+        if (isOn) { EnableDevMode(); }
         else { DisableDevMode(); }
 
-        OnDevModeToggled?.Invoke(boo);
-        if (boo)
+        OnDevModeToggled?.Invoke(isOn);
+        if (isOn)
         {
             StaticInstance<UIManager>.Instance.SetIndicatorArrows(false);
         }
         // Only play sounds / music if not in map view
         if (!StaticInstance<TopLevelGameManager>.Instance.IsMapView()) {
             StaticInstance<SoundManager>.Instance.StopMusic();
-            if (boo) { 
+            if (isOn) { 
                 StaticInstance<SoundManager>.Instance.PlayMusic(StaticInstance<SoundManager>.Instance.levelEditorMusic); 
             }
             else { 

@@ -85,16 +85,16 @@ public class LevelReader : Singleton<LevelReader> {
     }
 
     void Write() {
-        string bj = JsonUtility.ToJson(createLevelDataFromBoardGameState(_boardGame));
+        string json = JsonUtility.ToJson(createLevelDataFromBoardGameState(_boardGame));
 
-        File.WriteAllText(GetFilePath(), bj);
+        File.WriteAllText(GetFilePath(), json);
     }
 
     void Write(string levelName) {
         this.levelName = levelName;
-        string bj = JsonUtility.ToJson(createLevelDataFromBoardGameState(_boardGame));
+        string json = JsonUtility.ToJson(createLevelDataFromBoardGameState(_boardGame));
 
-        File.WriteAllText(GetFilePath(levelName), bj);
+        File.WriteAllText(GetFilePath(levelName), json);
     }
 
     public string GetCurrentLevelAsJSON(BoardGame boardGame) {
@@ -225,8 +225,8 @@ public class LevelReader : Singleton<LevelReader> {
             return;
         }
 
-        string bj = File.ReadAllText(filePath);
-        LoadLevelFromJsonString(bj);
+        string json = File.ReadAllText(filePath);
+        LoadLevelFromJsonString(json);
 
     }
 
@@ -255,8 +255,8 @@ public class LevelReader : Singleton<LevelReader> {
             return;
         }
      
-        string bj = levelJSONTextAsset.text;
-        LoadLevelFromJsonString(bj);
+        string json = levelJSONTextAsset.text;
+        LoadLevelFromJsonString(json);
 
     }
 

@@ -737,7 +737,7 @@ public class NetMapManager : Singleton<NetMapManager>
         // 9. Handle midnight state
         if (saveData != null && saveData.midnight)
         {
-            SetMightnight(true);
+            SetMidnight(true);
         }
     }
 
@@ -802,18 +802,18 @@ public class NetMapManager : Singleton<NetMapManager>
     [Button]
     public void ToggleNightfall()
     {
-        SetMightnight(!IsMidnight());
+        SetMidnight(!IsMidnight());
     }
 
     public void SuperphreakLiftsMidnightIfStillUp()
     {
         if (IsMidnight())
         {
-            SetMightnight(false);
+            SetMidnight(false);
         }
     }
 
-    public void SetMightnight(bool state)
+    public void SetMidnight(bool state)
     {
         Debug.Log("Set midnight " + state);
 
@@ -883,7 +883,7 @@ public class NetMapManager : Singleton<NetMapManager>
         );
     }
 
-    public void SetP10(int height)
+    public void SetUnitInfoHeight(int height)
     {
         Vector3 loc = _unitInfo.transform.position;
         loc.y = height;

@@ -248,14 +248,14 @@ public class UnitInfoScript : MonoBehaviour
         }
     }
 
-    private void SetUnitActionButtonColor(Color col, GameObject butO)
+    private void SetUnitActionButtonColor(Color col, GameObject button)
     {
-        butO.GetComponent<Image>().color = col;
+        button.GetComponent<Image>().color = col;
     }
 
-    private void SetUnitActionButtonText(string s, GameObject butO)
+    private void SetUnitActionButtonText(string s, GameObject button)
     {
-        butO.GetComponentInChildren<TMP_Text>().text = s;
+        button.GetComponentInChildren<TMP_Text>().text = s;
     }
 
     public void SetUnitActionButtonDisplay(BaseUnit u)
