@@ -29,7 +29,7 @@ public class Guru : BaseUnit
     }
     public override bool CanDoAction(int num)
     {
-        return num == 0 || true;
+        return true;
     }
     public override ActionDefSO GetActionDef(int num)
     {

@@ -18,7 +18,7 @@ public class LogicBomb : BaseUnit
     public override bool CanDoAction(int num)
     {
         // The action is always available.
-        return num == 0 || true;
+        return true;
     }
     public override ActionDefSO GetActionDef(int num)
     {

@@ -7,7 +7,6 @@ namespace DentedPixel
     {
         public LeanDummy()
         {
-            return;
         }
     }
 }
