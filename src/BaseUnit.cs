@@ -618,9 +618,6 @@ public class BaseUnit
             s.range = 0;
         }
         stats = s;
-        foreach (var x in this.unitType.abilities)
-        {
-        }
     }
 
     /// <summary>

@@ -63,7 +63,7 @@ public class UnitTests {
     public void ClogGuruIceAndDesertBugSlowTheEnemy() {
         Assert.Equal(0, Act("Clog", "Sentinel").stats.speed);
         Assert.Equal(0, Act("Guru", "Sentinel", action: 1).stats.speed);
-        var bug = Arm("DesertBug", "Sentinel");
+        Arm("DesertBug", "Sentinel");
         var target = board.GetUnitAt(4, 5);
         Game.Click(4, 5);
         Engine.Run(150);
@@ -93,7 +93,7 @@ public class UnitTests {
 
     [Fact]
     public void ZinwipHalvesTheTarget() {
-        var zin = Arm("ZinWip", "Sentinel");
+        Arm("ZinWip", "Sentinel");
         var target = board.GetUnitAt(4, 5);
         target.AddTailAt(5, 5);
         target.AddTailAt(6, 5);

@@ -273,11 +273,11 @@ namespace UnityEngine
         {
             bool engineType = src.GetType().Assembly == typeof(Object).Assembly;
             foreach (var f in SerializedFields(src.GetType(), engineType))
-                f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map));
+                f.SetValue(dst, CopyValue(f.GetValue(src), map));
             if (src is Behaviour b) ((Behaviour)dst).SetEnabledSilently(b.enabled);
         }
 
-        static object CopyValue(object v, Type declared, Dictionary<Object, Object> map)
+        static object CopyValue(object v, Dictionary<Object, Object> map)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
@@ -286,13 +286,13 @@ namespace UnityEngine
             if (v is Array arr)
             {
                 var copy = Array.CreateInstance(t.GetElementType(), arr.Length);
-                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), t.GetElementType(), map), i);
+                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map), i);
                 return copy;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(t);
-                foreach (var e in (IList)v) list.Add(CopyValue(e, t.GetGenericArguments()[0], map));
+                foreach (var e in (IList)v) list.Add(CopyValue(e, map));
                 return list;
             }
             if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(Object).Assembly && !t.IsValueType)
