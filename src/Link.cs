@@ -30,8 +30,8 @@ public class Link
 
     public int getIndex()
     {
-        // The index is unique only for non-negative coordinates with x below MAX_WIDTH; (5, 2) gives
-        // 605.
+        // The index is unique only for non-negative coordinates with x below MAX_WIDTH; (5, 2)
+        // gives 605.
         return x + BoardGame.MAX_WIDTH * y;
     }
 
