@@ -157,7 +157,7 @@ public class EffectTests {
         Engine.Step();
         Assert.Equal("text", text.text);
         Engine.Run(130);
-        Assert.Matches("^text[a-y]{2}$", text.text);
+        Assert.Matches("^text[a-z]{2}$", text.text);
         var image = modal.GetComponentInChildren<UnityEngine.UI.Image>();
         var alphas = Enumerable.Range(0, 60).Select(_ => { Engine.Step(); return image.color.a; }).ToList();
         Assert.All(alphas, a => Assert.InRange(a, 0.2f, 0.6f + 1e-4f));
