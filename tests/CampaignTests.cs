@@ -152,7 +152,7 @@ public class NetMapTests {
 
         // a node without a viz script drops its hover lift when clicked
         var level1 = map.GetNodeByName("level1");
-        typeof(NetMapNodeScript).GetField("_nodeVizScript", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(level1, null);
+        Scenes.Set(level1, "_nodeVizScript", null);
         var at = level1.transform.position;
         level1.gameObject.SendMessage("OnMouseEnter");
         Game.ClickNode(level1);

@@ -252,7 +252,7 @@ public class SampleTests {
         var plain = new GameObject("a").AddComponent<TMP_Dropdown>();
         var withPlaceholder = new GameObject("b").AddComponent<TMP_Dropdown>();
         foreach (var (f, v) in new (string, object)[] { ("text", text), ("dropdownWithoutPlaceholder", plain), ("dropdownWithPlaceholder", withPlaceholder) })
-            typeof(DropdownSample).GetField(f, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(sample, v);
+            Scenes.Set(sample, f, v);
         withPlaceholder.value = -1;
         sample.OnButtonClick();
         Assert.Equal("Error: Please make a selection", text.text);
@@ -323,7 +323,7 @@ public class UtilityTests {
         tex.SetPixel(0, 4, Color.red);
         tex.SetPixel(3, 0, Color.blue);
         var unit = ScriptableObject.CreateInstance<BaseUnitSO>();
-        typeof(BaseUnitSO).GetField("_headTexture", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(unit, tex);
+        Scenes.Set(unit, "_headTexture", tex);
         unit.OnValidate();
         Assert.Equal((Color32)Color.red, unit.mainColor);
         Assert.Equal((Color32)Color.blue, unit.secondColor);
